@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// Finds and caches the scene instance lazily on first access; it logs an error and returns null
+/// when there is none.
+/// </summary>
+public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+	protected static T instance;
+	
+	public static T Instance
+	{
+		get
+		{
+			if(instance == null)
+			{
+				instance = (T) FindObjectOfType(typeof(T));
+				
+				if (instance == null)
+					Debug.LogError("An instance of " + typeof(T) + " is needed in the scene, but there is none.");
+			}
+						
+			return instance;
+		}
+	}
+}
