@@ -93,7 +93,7 @@ public class CoachController : Singleton<CoachController>
 		// started; win or loss transitions fall through to the result branch below.
 		if (gm.LastThrowWasCompetitors())
         {
-			if(gm.LastTurnCompetitionModeTransition == GameManager.CompetitionModeTransition.NoChange || gm.LastTurnCompetitionModeTransition == GameManager.CompetitionModeTransition.Started)
+			if(gm.LastTurnCompetitionModeTransition == GameManager.CompetitionModeTransition.None || gm.LastTurnCompetitionModeTransition == GameManager.CompetitionModeTransition.Started)
             {
 				SetActiveVisualization(neutralVisualization);
 
@@ -358,7 +358,8 @@ public class CoachController : Singleton<CoachController>
     private void Update()
     {
         // Show message when throwline is up and the message isn't up
-        if (player.GetCurrentThrowPhase() == PlayerControl.ThrowPhase.ThrowLineUpAdjust)
+        // The current throw's player: the one taken at level start may be the previous throw's.
+        if (GameManager.Instance.player.GetCurrentThrowPhase() == PlayerControl.ThrowPhase.Starting)
         {
             // The message appears only during line-up, after the 0.7 s grace period and while no
             // game menu is open.

@@ -76,7 +76,7 @@ public partial class GameManager : Singleton<GameManager> {
 		// incremented on the competitor's turn. This check runs before currentThrowRecord is
 		// replaced further down, so it still sees the previous throw.
 		if(throwNumber > 0 && currentThrowRecord != null && currentThrowRecord.throwResultDistance > 30) {
-			if(currentCompetitionMode == CompetitionMode.Normal || currentCompetitionMode == CompetitionMode.Alone) {
+			if(currentCompetitionMode == CompetitionMode.None || currentCompetitionMode == CompetitionMode.Alone) {
 				completedThrowNumber++;
 			}else if(currentCompetitionMode == CompetitionMode.VSOne && !IsCompetitorsTurn()) {
 				completedThrowNumber++;
@@ -85,7 +85,7 @@ public partial class GameManager : Singleton<GameManager> {
 		
 		// The turn counter advances on every scene load in any competition mode, including
 		// competitor turns. IsCompetitorsTurn and CompetitorsTurnNumber may depend on it.
-		if(currentCompetitionMode != CompetitionMode.Normal) {
+		if(currentCompetitionMode != CompetitionMode.None) {
 			competitionTurnNumber++;
 		}
 		
@@ -339,7 +339,7 @@ public partial class GameManager : Singleton<GameManager> {
 			bestResultFlag.transform.position = bestResultFlagPos;
 		}
 		
-		if(currentCompetitionMode != CompetitionMode.Normal && CurrentCompetitionTop.Count > 0) {
+		if(currentCompetitionMode != CompetitionMode.None && CurrentCompetitionTop.Count > 0) {
 			float? playersBestScore = CurrentCompetitionTop.GetBestScore(PlayerId);
 			float? competitorBestScore = null;
 			
@@ -549,7 +549,7 @@ public partial class GameManager : Singleton<GameManager> {
 			StartEveryplayRecording();
 		}
 		
-		if(currentCompetitionMode != CompetitionMode.Normal) {
+		if(currentCompetitionMode != CompetitionMode.None) {
 			DisableStartingButtons();
 		}
 		
@@ -563,7 +563,7 @@ public partial class GameManager : Singleton<GameManager> {
 				// wait.
 				yield return new WaitForSeconds(0.1f);
 				
-				if(!IsAnyMenuActive() && player.GetCurrentThrowPhase() == ThrowPhase.Idle) {
+				if(!IsAnyMenuActive() && player.GetCurrentThrowPhase() == PlayerControl.ThrowPhase.Starting) {
 					EnableVitaminsReceivedWindow();
 				}
 			}else {

@@ -62,7 +62,7 @@ public partial class GameManager : Singleton<GameManager>
       {
         if(!superSkillLearned &&
            trophyTextActive == false && 
-           currentCompetitionMode == CompetitionMode.Standard)
+           currentCompetitionMode == CompetitionMode.None)
         {
           helpVisualization.SetActive(true);
         }
@@ -362,7 +362,7 @@ public partial class GameManager : Singleton<GameManager>
   /// </summary>
   public void EnableStartingControls()
   {
-	if(currentCompetitionMode == CompetitionMode.Standard)
+	if(currentCompetitionMode == CompetitionMode.None)
 	{
 	  helpButton.gameObject.SetActive(true);
       
@@ -660,9 +660,9 @@ public partial class GameManager : Singleton<GameManager>
   public void EnableGameInfoWindow()
   {
     // Opens only when neither the menu nor the info window is in the middle of an animation.
-    if(gameMenuWindow == null || gameMenuWindow.currentOperation == WindowController.WindowAction.Idle)
+    if(gameMenuWindow == null || gameMenuWindow.currentOperation == WindowController.WindowOperation.none)
     {
-      if(gameInfoWindow == null || gameInfoWindow.currentOperation     == WindowController.WindowAction.Idle)
+      if(gameInfoWindow == null || gameInfoWindow.currentOperation     == WindowController.WindowOperation.none)
       {
         if(IsWindowActive(gameMenuWindow))
         {

@@ -86,7 +86,7 @@ public partial class GameManager : Singleton<GameManager> {
 		}
 		
 		if (shouldAskCountryCode) {
-			if (player.GetCurrentThrowPhase() == PlayerControl.ThrowPhase.PoweringUp) {
+			if (player.GetCurrentThrowPhase() == PlayerControl.ThrowPhase.Starting) {
 				EnableCountrySelection();
 				// The flag is cleared only once the window is really open, so a failed open is
 				// tried again next frame.
@@ -162,7 +162,7 @@ public partial class GameManager : Singleton<GameManager> {
 		currentThrowRecord.throwerType = currentThrowerType;
 		currentThrowRecord.throwerSuperSkill = player.superSkill;
 		
-		if (currentCompetitionMode != CompetitionMode.FreePlay) {
+		if (currentCompetitionMode != CompetitionMode.None) {
 			HandleCompetitionScore();
 			// On the competitor's turn the throw is recorded only in the competition table; no
 			// personal bests, rankings or saving follow.
@@ -531,7 +531,7 @@ public partial class GameManager : Singleton<GameManager> {
 			player.javelin.gameObject.rigidbody2D.isKinematic = true;
 			player.javelin.audio.enabled = false;
 		}
-		if (currentCompetitionMode != CompetitionMode.FreePlay) {
+		if (currentCompetitionMode != CompetitionMode.None) {
 			// A turn that ended without a distance still needs its competition table entry, so
 			// turn counts stay aligned with the table.
 			if (currentThrowRecord == null || currentThrowRecord.throwResultDistance == 0.0f) {
@@ -555,7 +555,7 @@ public partial class GameManager : Singleton<GameManager> {
 				}
 			}
 		}
-		if (currentCompetitionMode != CompetitionMode.FreePlay) {
+		if (currentCompetitionMode != CompetitionMode.None) {
 			if (currentCompetitionMode == CompetitionMode.Alone && playersCompetitionThrows.Count == aloneCompetitionThrows) {
 				if (IsWindowActive(competitionResultWindow)) {
 					competitionResultWindow.DeactivateWindow();

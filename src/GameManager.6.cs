@@ -5,7 +5,6 @@ using System.Text;
 
 using UnityEngine;
 
-using IFacebook;
 
 public partial class GameManager : Singleton<GameManager>
 {

@@ -113,7 +113,7 @@ public partial class GameManager : Singleton<GameManager> {
 	/// <summary>
 	/// Starts as not ready; the social status is tracked together with the time of its last update.
 	/// </summary>
-	SOMEStatus currentSOMEStatus = SOMEStatus.NotReady;
+	SOMEStatus currentSOMEStatus = SOMEStatus.none;
 	float lastSOMEStatusUpdateTime;
 	/// <summary>
 	/// Starts at -10 so that a time comparison against it passes on the very first Facebook init
@@ -131,11 +131,11 @@ public partial class GameManager : Singleton<GameManager> {
 	public float csm;
 	
 	// Competition data
-	public CompetitionMode currentCompetitionMode = CompetitionMode.NotCompeting;
+	public CompetitionMode currentCompetitionMode = CompetitionMode.None;
 	/// <summary>
 	/// Default transition reported before any competition turn has been played.
 	/// </summary>
-	CompetitionModeTransition lastCompetitionModeTransition = CompetitionModeTransition.FromCompetitionReadyToLocalPlayersTurn;
+	CompetitionModeTransition lastCompetitionModeTransition = CompetitionModeTransition.None;
 	bool competitionModeTransitionSetThisTurn;
 	/// <summary>
 	/// Number of throws used in a competition without an opponent.
@@ -604,7 +604,7 @@ public partial class GameManager : Singleton<GameManager> {
 		// Recording is started only on the change from not ready to ready, when recording is
 		// enabled and the player has not yet thrown. The flag is stored afterwards so the
 		// transition can be detected.
-		if (!isEveryplayReadyForRecording && isReadyOrNot && IsRecordingEnabled() && player != null && player.GetCurrentThrowPhase() == PlayerControl.ThrowPhase.NotThrown) {
+		if (!isEveryplayReadyForRecording && isReadyOrNot && IsRecordingEnabled() && player != null && player.GetCurrentThrowPhase() == PlayerControl.ThrowPhase.Starting) {
 			StartEveryplayRecording();
 		}
 		isEveryplayReadyForRecording = isReadyOrNot;

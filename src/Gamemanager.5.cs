@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Xml.Serialization;
-using IFacebook;
 
 public partial class GameManager : Singleton<GameManager>
 {
@@ -791,32 +790,4 @@ public partial class GameManager : Singleton<GameManager>
    		fetchingCompetitorFailed = false;
    	}
 	
-   public enum SocialProvider
-   {
-   		None,
-   		Facebook,
-   		GooglePlayGames,
-   		Test,
-   		GameCenter
-   }
-   
-   public enum JavelinType
-	{
-		Wooden,
-		Aluminium,
-		GlassFinbergFiberglass,
-		GlassFinbergCarbonFiber
-	}
-	public enum ShoeType
-	{
-		Street,
-		Tracky,
-		Boss
-	}
-	public enum ThrowerType
-	{
-		Jaana,
-		Mikko,
-		Samu
-	}
    }

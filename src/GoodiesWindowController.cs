@@ -210,19 +210,19 @@ public class GoodiesWindowController : WindowController
         {
             return true;
         }
-        if (Mathf.RoundToInt(newSuperSkill) >= this.basicShoesActivationLimit && Mathf.RoundToInt(oldSuperSkill) < this.basicShoesActivationLimit && instance.currentShoeType == GameManager.ShoeType.NoShoes)
+        if (Mathf.RoundToInt(newSuperSkill) >= this.basicShoesActivationLimit && Mathf.RoundToInt(oldSuperSkill) < this.basicShoesActivationLimit && instance.currentShoeType == GameManager.ShoeType.None)
         {
             return true;
         }
-        if (Mathf.RoundToInt(newSuperSkill) >= this.advancedShoesActivationLimit && Mathf.RoundToInt(oldSuperSkill) < this.advancedShoesActivationLimit && (instance.currentShoeType == GameManager.ShoeType.NoShoes || instance.currentShoeType == GameManager.ShoeType.BasicShoes))
+        if (Mathf.RoundToInt(newSuperSkill) >= this.advancedShoesActivationLimit && Mathf.RoundToInt(oldSuperSkill) < this.advancedShoesActivationLimit && (instance.currentShoeType == GameManager.ShoeType.None || instance.currentShoeType == GameManager.ShoeType.BasicShoes))
         {
             return true;
         }
-        if (Mathf.RoundToInt(newSuperSkill) >= this.proShoesActivationLimit && Mathf.RoundToInt(oldSuperSkill) < this.proShoesActivationLimit && (instance.currentShoeType == GameManager.ShoeType.NoShoes || instance.currentShoeType == GameManager.ShoeType.BasicShoes || instance.currentShoeType == GameManager.ShoeType.AdvancedShoes))
+        if (Mathf.RoundToInt(newSuperSkill) >= this.proShoesActivationLimit && Mathf.RoundToInt(oldSuperSkill) < this.proShoesActivationLimit && (instance.currentShoeType == GameManager.ShoeType.None || instance.currentShoeType == GameManager.ShoeType.BasicShoes || instance.currentShoeType == GameManager.ShoeType.AdvancedShoes))
         {
             return true;
         }
-        if (Mathf.RoundToInt(newSuperSkill) >= this.superShoesActivationLimit && Mathf.RoundToInt(oldSuperSkill) < this.superShoesActivationLimit && (instance.currentShoeType == GameManager.ShoeType.NoShoes || instance.currentShoeType == GameManager.ShoeType.BasicShoes || instance.currentShoeType == GameManager.ShoeType.AdvancedShoes || instance.currentShoeType == GameManager.ShoeType.ProShoes))
+        if (Mathf.RoundToInt(newSuperSkill) >= this.superShoesActivationLimit && Mathf.RoundToInt(oldSuperSkill) < this.superShoesActivationLimit && (instance.currentShoeType == GameManager.ShoeType.None || instance.currentShoeType == GameManager.ShoeType.BasicShoes || instance.currentShoeType == GameManager.ShoeType.AdvancedShoes || instance.currentShoeType == GameManager.ShoeType.ProShoes))
         {
             return true;
         }

@@ -44,7 +44,7 @@ public class InGameHelpController : MonoBehaviour {
 		throwButton = GameObject.Find("ThrowButton").GetComponent<tk2dUIItem>();
 		
 		if (useHelpDelay) {
-			while (Time.time - startTime < 1.2f && pc.GetCurrentThrowPhase() == PlayerControl.ThrowPhase.NotThrowing) {
+			while (Time.time - startTime < 1.2f && pc.GetCurrentThrowPhase() == PlayerControl.ThrowPhase.Starting) {
 				yield return new WaitForSeconds(0.1f);
 			}
 		}
@@ -55,7 +55,7 @@ public class InGameHelpController : MonoBehaviour {
 		directionPointer.SetActive(true);
 		float waitTime = 2f + Random.Range(0f, 1f);
 		float waitStartTime = Time.time;
-		while (Time.time - waitStartTime < waitTime && pc.GetCurrentThrowPhase() == PlayerControl.ThrowPhase.NotThrowing && !gm.IsAnyMenuActive()) {
+		while (Time.time - waitStartTime < waitTime && pc.GetCurrentThrowPhase() == PlayerControl.ThrowPhase.Starting && !gm.IsAnyMenuActive()) {
 			yield return true;
 		}
 		helpText.text = STools.GetTextValue("Help_2. Swipe or tap to run");
@@ -91,7 +91,7 @@ public class InGameHelpController : MonoBehaviour {
 					handButtonNum = 0;
 				}
 			}
-			if (pc.GetCurrentThrowPhase() != PlayerControl.ThrowPhase.NotThrowing && Time.time - waitStartTime > 2.5f) {
+			if (pc.GetCurrentThrowPhase() != PlayerControl.ThrowPhase.Starting && Time.time - waitStartTime > 2.5f) {
 				break;
 			}
 			if (pc.GetCurrentThrowPhase() == PlayerControl.ThrowPhase.Throwing) {
@@ -112,7 +112,7 @@ public class InGameHelpController : MonoBehaviour {
 				gm.throwButtonHelpVisualization.SetActive(true);
 				lineVisualizationsEnabled = true;
 			}
-			if (pc.GetCurrentThrowPhase() != PlayerControl.ThrowPhase.NotThrowing) {
+			if (pc.GetCurrentThrowPhase() != PlayerControl.ThrowPhase.Starting) {
 				helpText.text = string.Empty;
 				directionPointer.SetActive(false);
 			}

@@ -224,7 +224,7 @@ public class PlayerControl : Singleton<PlayerControl> {
     /// the sprites visible and leaves the previous factor and colour in place.
     /// </summary>
     public void SetShoes(GameManager.ShoeType shoeType) {
-        if (shoeType == GameManager.ShoeType.NoShoes) {
+        if (shoeType == GameManager.ShoeType.None) {
             shoesRunAnimator.gameObject.SetActive(false);
             aimShoesVisualization.SetActive(false);
             throwShoesVisualization.SetActive(false);
@@ -1183,14 +1183,12 @@ public class PlayerControl : Singleton<PlayerControl> {
     public void OnJavelinLanded(float resultMeters) {
         GameManager gm = Singleton<GameManager>.Instance;
 
-        if (gm.currentCompetitionMode != GameManager.CompetitionMode.Speedrun) {
             // A happy shout plays when the result beats the top score, or beats CSM when the list
-            // is empty. In Speedrun mode it never plays.
+            // is empty, in every mode.
             if (gm.CurrentCompetitionTop.Count == 0 && resultMeters > gm.CSM ||
                 gm.CurrentCompetitionTop.Count > 0 && resultMeters > gm.CurrentCompetitionTop.GetScore(0).Value) {
                 StartCoroutine(HappyShoutRoutine(0.3f));
             }
-        }
     }
     
     IEnumerator HappyShoutRoutine(float shoutDelay) {

@@ -84,9 +84,9 @@ public class TouchScreenGestureReader : MonoBehaviour {
 	}
 
 	void Start() {
-	    // Multiplies millimetres by mm-per-pixel. With the 3 mm default at 219 dpi this gives
-	    // about 0.35, which is compared against pixel distances below.
-	    tapMoveLimit = PixelsToMillimeters * tapMoveLimitInMM;
+	    // Divides millimetres by mm-per-pixel. With the 3 mm default at 219 dpi this gives
+	    // about 26 pixels, which is compared against pixel distances below.
+	    tapMoveLimit = tapMoveLimitInMM / PixelsToMillimeters;
 	}
 
 	void Update() {

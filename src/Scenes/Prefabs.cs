@@ -1,0 +1,113 @@
+using System;
+using UnityEngine;
+using static SceneBuilder;
+
+/// <summary>
+/// The prefabs, built once outside any level: three throwers, four javelins, the grand stand, the
+/// flags and every window, with the inspector values that the code reads.
+/// </summary>
+public static class Prefabs {
+
+	static bool built;
+	public static PlayerControl basicThrower, strongThrower, fastThrower;
+	public static JavelinController basicJavelin, advancedJavelin, proJavelin, superJavelin;
+	public static GrandStandController grandStand;
+	public static GameObject[] flags;
+	public static ResultWindowController resultWindow;
+	public static CompetitionResultWindowController competitionResultWindow;
+	public static SuperSkillWindowController superSkillInfoWindow;
+	public static ScoresWindowController leaderboardsWindow;
+	public static GameMenuWindowController gameMenuWindow;
+	public static SettingsWindowController settingsWindow;
+	public static LanguageWindowController languageWindow;
+	public static ControlsAdjustWindowController controlsAdjustWindow;
+	public static GameInfoWindowController gameInfoWindow;
+	public static RateWindowController rateWindow;
+	public static TrophiesWindowController trophiesWindow;
+	public static SocialProviderWindowController socialProviderWindow;
+	public static CountrySelectionWindowController countrySelectionWindow;
+	public static GoodiesWindowController goodiesWindow;
+	public static CompetitionWindowController competitionWindow;
+	public static CompetitionFinishedWindowController competitionFinishedWindow;
+	public static VitaminsReceivedWindowController vitaminsReceivedWindow;
+
+	public static void Build() {
+		if (built) {
+			return;
+		}
+		built = true;
+		Engine.BuildingPrefabs = true;
+		try {
+			basicJavelin = Javelin("BasicJavelin", 1f);
+			advancedJavelin = Javelin("AdvancedJavelin", 1.03f);
+			proJavelin = Javelin("ProJavelin", 1.06f);
+			superJavelin = Javelin("SuperJavelin", 1.1f);
+			basicThrower = Thrower("BasicThrower", 365f, 12f);
+			strongThrower = Thrower("StrongThrower", 345f, 13f);
+			fastThrower = Thrower("FastThrower", 385f, 11f);
+			grandStand = Build<GrandStandController>("GrandStand", null);
+			grandStand.gameObject.AddComponent<AudioSource>();
+			flags = new GameObject[11];
+			for (int i = 0; i < flags.Length; i++) {
+				flags[i] = Obj("Flag" + i);
+				flags[i].AddComponent<SpriteRenderer>();
+			}
+			Windows();
+		} finally {
+			Engine.BuildingPrefabs = false;
+		}
+	}
+
+	static JavelinController Javelin(string name, float throwSpeedFactor) {
+		GameObject go = Obj(name);
+		go.AddComponent<Rigidbody2D>().gravityScale = 0f;
+		go.AddComponent<AudioSource>();
+		JavelinController javelin = go.AddComponent<JavelinController>();
+		javelin.tip = Obj("Tip", go.transform, 1.3f).transform;
+		javelin.tail = Obj("Tail", go.transform, -1.3f).transform;
+		javelin.wobblingVisualizations = new Animator[] { Obj("StrongWobble", go.transform).AddComponent<Animator>(), Obj("Wobble", go.transform).AddComponent<Animator>() };
+		javelin.wobblingVisualizationDragLimits = new float[] { 0.2f, 0.05f };
+		javelin.throwSpeedFactor = throwSpeedFactor;
+		Fill(javelin);
+		javelin.tailParticleSystem.AddComponent<ParticleSystem>();
+		javelin.problemParticleSystem.AddComponent<ParticleSystem>();
+		javelin.tailParticleSystem.SetActive(false);
+		return javelin;
+	}
+
+	static PlayerControl Thrower(string name, float moveForce, float staticThrowSpeed) {
+		GameObject go = Obj(name);
+		go.tag = "Player";
+		Rigidbody2D body = go.AddComponent<Rigidbody2D>();
+		body.gravityScale = 2f;
+		BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+		box.center = new Vector2(0f, 0.9f);
+		box.size = new Vector2(0.6f, 1.8f);
+		go.AddComponent<AudioSource>();
+		Obj("groundCheck", go.transform, 0f, -0.1f);
+		PlayerControl thrower = go.AddComponent<PlayerControl>();
+		thrower.moveForce = moveForce;
+		thrower.staticThrowSpeed = staticThrowSpeed;
+		thrower.greatThrowSpeed = 30f;
+		thrower.basicJavelinPrefab = basicJavelin;
+		thrower.advancedJavelinPrefab = advancedJavelin;
+		thrower.proJavelinPrefab = proJavelin;
+		thrower.superJavelinPrefab = superJavelin;
+		thrower.javelinAttachPointRunning = Obj("JavelinAttachPointRunning", go.transform, 0.3f, 1.5f);
+		thrower.javelingAttachPointAiming = Obj("JavelinAttachPointAiming", go.transform, -0.3f, 1.7f);
+		thrower.specialThrowBackgroundAudioSource = Obj("SpecialThrowBackground", go.transform).AddComponent<AudioSource>();
+		Fill(thrower, 0, "throwStartLine", "throwLine", "javelin");
+		thrower.shoesRunAnimator.gameObject.AddComponent<SpriteRenderer>();
+		thrower.aimShoesVisualization.AddComponent<SpriteRenderer>();
+		thrower.throwShoesVisualization.AddComponent<SpriteRenderer>();
+		thrower.aimVisualization.SetActive(false);
+		thrower.throwVisualization.SetActive(false);
+		return thrower;
+	}
+
+	static void Windows() {
+		resultWindow = Window<ResultWindowController>("ResultWindow", "Continue", "ShowLeaderBoards", "ShareResults", "ShowVideo", "Login");
+		resultWindow.contentMover.text = resultWindow.headingText;
+		resultWindow.contentMover.content = new Transform[] { resultWindow.dailyBestText.transform, resultWindow.bestEverText.transform, resultWindow.worldTopText.transform };
+	}
+}

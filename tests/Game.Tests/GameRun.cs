@@ -1,0 +1,37 @@
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the program as the start does (the level that src/Scenes builds, the stand-ins) with a
+/// fresh data folder, and drives it with the console's commands.
+/// </summary>
+public class GameRun {
+	public readonly string DataPath;
+
+	public GameRun(int level = 0, string dataPath = null, string scoresUrl = "http://127.0.0.1:9/scores.php") {
+		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "javelin-test-" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("GAME_DATA", DataPath);
+		Environment.SetEnvironmentVariable("SCORES_URL", scoresUrl);
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		Levels.Register();
+		Engine.Start(level);
+		Run("frames 2");
+	}
+
+	/// <summary>Starts the program again on the same data folder.</summary>
+	public GameRun Restart() { return new GameRun(0, DataPath); }
+
+	public void Run(string commands) {
+		foreach (string line in commands.Split(';')) {
+			GameConsole.Run(line);
+		}
+	}
+
+	public GameManager Manager { get { return GameManager.Instance; } }
+	public string Texts { get { return GameConsole.Texts(); } }
+}
