@@ -62,6 +62,22 @@ public static class Levels {
 		gm.competitionPlayerFlagPrefab = flags[9];
 		gm.competitionCompetitorFlagPrefab = flags[10];
 		gm.resultWindowPrefab = Prefabs.resultWindow;
+		gm.competitionResultWindowPrefab = Prefabs.competitionResultWindow;
+		gm.superSkillInfoWindowPrefab = Prefabs.superSkillInfoWindow;
+		gm.leaderboardsWindowPrefab = Prefabs.leaderboardsWindow;
+		gm.gameMenuWindowPrefab = Prefabs.gameMenuWindow;
+		gm.settingsWindowPrefab = Prefabs.settingsWindow;
+		gm.languageWindowPrefab = Prefabs.languageWindow;
+		gm.controlsAdjustWindowPrefab = Prefabs.controlsAdjustWindow;
+		gm.gameInfoWindowPrefab = Prefabs.gameInfoWindow;
+		gm.rateWindowPrefab = Prefabs.rateWindow;
+		gm.trophiesWindowPrefab = Prefabs.trophiesWindow;
+		gm.socialProviderWindowPrefab = Prefabs.socialProviderWindow;
+		gm.countrySelectionWindowPrefab = Prefabs.countrySelectionWindow;
+		gm.goodiesWindowPrefab = Prefabs.goodiesWindow;
+		gm.competitionWindowPrefab = Prefabs.competitionWindow;
+		gm.competitionFinishedWindowPrefab = Prefabs.competitionFinishedWindow;
+		gm.vitaminsReceivedWindowPrefab = Prefabs.vitaminsReceivedWindow;
 
 		GameObject camera = Obj("Main Camera", null, -15f, 3f);
 		camera.tag = "MainCamera";
@@ -75,16 +91,16 @@ public static class Levels {
 		Transform anchor = Obj("Anchor (MiddleCenter)", camera.transform).transform;
 		anchor.localPosition = new Vector3(0f, 0f, 10f);
 
-		GameObject ground = Obj("Ground", null, 100f, 0f);
+		GameObject ground = Obj("Ground", null, 200f, 0f);
 		ground.layer = LayerMask.NameToLayer("Ground");
 		BoxCollider2D groundBox = ground.AddComponent<BoxCollider2D>();
 		groundBox.center = new Vector2(0f, -0.5f);
 		groundBox.size = new Vector2(1000f, 1f);
 
-		GameObject throwLine = Obj("ThrowLine");
+		GameObject throwLine = Obj("ThrowLine", null, 15f, 0f);
 		Obj("HelpVisualization", throwLine.transform);
 		Obj("OverstepVisualization", throwLine.transform).AddComponent<AudioSource>();
-		GameObject throwStartLine = Obj("ThrowStartLine", null, -5f, 0f);
+		GameObject throwStartLine = Obj("ThrowStartLine", null, 8f, 0f);
 		Obj("HelpVisualization", throwStartLine.transform);
 
 		ControlButton("RunRightFootButton", anchor, -4f, true);

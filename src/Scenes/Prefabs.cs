@@ -80,6 +80,7 @@ public static class Prefabs {
 		go.tag = "Player";
 		Rigidbody2D body = go.AddComponent<Rigidbody2D>();
 		body.gravityScale = 2f;
+		body.mass = 2f;
 		BoxCollider2D box = go.AddComponent<BoxCollider2D>();
 		box.center = new Vector2(0f, 0.9f);
 		box.size = new Vector2(0.6f, 1.8f);
@@ -109,5 +110,41 @@ public static class Prefabs {
 		resultWindow = Window<ResultWindowController>("ResultWindow", "Continue", "ShowLeaderBoards", "ShareResults", "ShowVideo", "Login");
 		resultWindow.contentMover.text = resultWindow.headingText;
 		resultWindow.contentMover.content = new Transform[] { resultWindow.dailyBestText.transform, resultWindow.bestEverText.transform, resultWindow.worldTopText.transform };
+		competitionResultWindow = Window<CompetitionResultWindowController>("CompetitionResultWindow", "Continue", "ShowVideo", "ShareResults");
+		competitionFinishedWindow = Window<CompetitionFinishedWindowController>("CompetitionFinishedWindow", "Continue", "ShareResults");
+		competitionFinishedWindow.gameObject.AddComponent<AudioSource>();
+		competitionWindow = Window<CompetitionWindowController>("CompetitionWindow", "Cancel", "Continue", "StartCompetition", "StartAlone", "LoginPlayer", "ShowVitaminsMenu");
+		controlsAdjustWindow = Window<ControlsAdjustWindowController>("ControlsAdjustWindow", "Continue");
+		countrySelectionWindow = Window<CountrySelectionWindowController>("CountrySelectionWindow", "Continue");
+		CountrySelectionEntry countryEntry = countrySelectionWindow.countrySelectionList.entryPrefab;
+		countryEntry.gameObject.layer = LayerMask.NameToLayer("CountrySelector");
+		countryEntry.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 1f);
+		countrySelectionWindow.scrollAreaCollider.transform.localScale = new Vector3(40f, 20f, 1f);
+		gameInfoWindow = Window<GameInfoWindowController>("GameInfoWindow", "Continue", "PrivacyPolicy", "OpenSelsarenWebsite", "OpenValrerexFacebook", "OpenJavelinMastersFacebook");
+		gameMenuWindow = Window<GameMenuWindowController>("GameMenuWindow", "Settings", "SelsarenGames", "ValrerexGames", "AdjustControls", "GameInfo", "ExitGame", "Logout", "Continue");
+		goodiesWindow = Window<GoodiesWindowController>("GoodiesWindow", "ShowTopLevelMenu", "ShowPlayerGoodiesMenu", "ShowMentalGoodiesMenu", "ShowJavelinsMenu", "ShowShoesMenu",
+			"ShowClothesMenu", "ShowRageMenu", "ShowZenMenu", "ShowVitaminsMenu", "ShowBasicThrowerMenu", "ShowStrongThrowerMenu", "ShowFastThrowerMenu", "ShowGrandStandMenu",
+			"ShowBasicJavelinMenu", "ShowAdvancedJavelinMenu", "ShowProJavelinMenu", "ShowSuperJavelinMenu", "ShowBasicShoesMenu", "ShowAdvancedShoesMenu", "ShowProShoesMenu",
+			"ShowSuperShoesMenu", "ActivateRage", "ActivateZen", "ActivateVitamins", "BackFromVitaminsMenu", "ActivateGrandStand", "DisableGrandStand", "ActivateBasicJavelin",
+			"ActivateAdvancedJavelin", "ActivateProJavelin", "ActivateSuperJavelin", "ActivateBasicThrower", "ActivateStrongThrower", "ActivateFastThrower", "ActivateBasicShoes",
+			"ActivateAdvancedShoes", "ActivateProShoes", "ActivateSuperShoes", "DisableRage", "DisableZen", "Continue");
+		goodiesWindow.useDevelopmentLimits = false;
+		languageWindow = Window<LanguageWindowController>("LanguageWindow", "Continue");
+		languageWindow.langFrench = "Français";
+		languageWindow.langSpanish = "Español";
+		languageWindow.langRussian = "Русский";
+		languageWindow.langPortuguese = "Português";
+		GameObject languageEntry = languageWindow.languageButtonEntryPrefab;
+		languageEntry.AddComponent<SphereCollider>();
+		languageEntry.AddComponent<tk2dUIItem>();
+		Fill(languageEntry.AddComponent<LanguageSelectionEntry>(), 0, "langWindowController");
+		rateWindow = Window<RateWindowController>("RateWindow", "Rate", "Later");
+		leaderboardsWindow = Window<ScoresWindowController>("LeaderboardsWindow", "ToggleHighscoreList", "Continue", "InviteFriends", "ShowSocialLeaderboards", "ShowSocialAchievements", "Login");
+		settingsWindow = Window<SettingsWindowController>("SettingsWindow", "ToggleSounds", "ToggleRecording", "AdjustControls", "ChangeLanguage", "ExitGame", "Logout", "RestorePurchases", "Login", "Continue");
+		socialProviderWindow = Window<SocialProviderWindowController>("SocialProviderWindow", "Cancel", "LoginFacebook", "LoginGooglePlayGames", "LoginGameCenter");
+		superSkillInfoWindow = Window<SuperSkillWindowController>("SuperSkillInfoWindow", "ShowDetails", "Continue");
+		superSkillInfoWindow.calculationRowSpacing = 0.5f;
+		trophiesWindow = Window<TrophiesWindowController>("TrophiesWindow", "ShowRules", "Share", "ToggleHighscoreList", "Continue", "InviteFriends", "OpenRankingRules");
+		vitaminsReceivedWindow = Window<VitaminsReceivedWindowController>("VitaminsReceivedWindow", "Continue");
 	}
 }

@@ -36,7 +36,7 @@ namespace UnityEngine
 		}
 		static IEnumerable<MonoBehaviour> Running()
 		{
-			return ActiveComponents().OfType<MonoBehaviour>().Where(m => m.enabled && m.awoken).ToList();
+			return ActiveComponents().OfType<MonoBehaviour>().Where(m => m.enabled && m.awoken && !m.dying).ToList();
 		}
 
 		public static string PathOf(GameObject go)
@@ -222,7 +222,7 @@ namespace UnityEngine
 		internal static void Destroy(Object obj)
 		{
 			if (obj is GameObject go && go.isAsset || obj is Component comp && comp.owner.isAsset) return;
-			if (obj is GameObject || obj is Component) { if (!toDestroy.Contains(obj)) toDestroy.Add(obj); }
+			if (obj is GameObject || obj is Component) { if (!toDestroy.Contains(obj)) toDestroy.Add(obj); MarkDying(obj); }
 			else if (obj != null) obj.destroyed = true;
 		}
 
@@ -240,6 +240,15 @@ namespace UnityEngine
 			if (go.activeInHierarchy) HierarchyActivated(go, false);
 			MarkDestroyed(go);
 			go.transform.SetParent(null);
+		}
+
+		/// <summary>An object destroyed this frame gets no further Start, Update or message calls.</summary>
+		static void MarkDying(Object obj)
+		{
+			obj.dying = true;
+			if (!(obj is GameObject go)) return;
+			foreach (var c in go.components) c.dying = true;
+			foreach (Transform child in go.transform) MarkDying(child.gameObject);
 		}
 
 		static void MarkDestroyed(GameObject go)

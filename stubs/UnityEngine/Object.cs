@@ -11,7 +11,7 @@ namespace UnityEngine
 	public class Object
 	{
 		string objectName;
-		internal bool destroyed;
+		internal bool destroyed, dying;
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 

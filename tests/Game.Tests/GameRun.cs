@@ -32,6 +32,21 @@ public class GameRun {
 		}
 	}
 
+	/// <summary>Taps the step buttons in turn, right foot first, with the given frames between.</summary>
+	public void RunUp(int taps, int gap = 8) {
+		for (int i = 0; i < taps; i++) {
+			Run("tap " + (i % 2 == 0 ? "RunRightFootButton" : "RunLeftFootButton") + ";frames " + gap);
+		}
+	}
+
+	/// <summary>A whole throw: the first step at a 45 degree javelin, the run, aim and release, the flight.</summary>
+	public float Throw(int taps = 20, int aimFrames = 15) {
+		Run("frames 88");
+		RunUp(taps);
+		Run("down ThrowButton;frames " + aimFrames + ";up ThrowButton;wait 8");
+		return Score.Instance.score;
+	}
+
 	public GameManager Manager { get { return GameManager.Instance; } }
 	public string Texts { get { return GameConsole.Texts(); } }
 }
