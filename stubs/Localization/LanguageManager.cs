@@ -6,14 +6,16 @@ using UnityEngine;
 public class LanguageManager
 {
 	static LanguageManager instance;
+	static int instanceStart;
 	Dictionary<string, object> texts;
 
 	public static LanguageManager Instance
 	{
 		get
 		{
-			if (instance == null)
+			if (instance == null || instanceStart != Engine.Starts)
 			{
+				instanceStart = Engine.Starts;
 				instance = new LanguageManager();
 				instance.ChangeLanguage("en");
 			}

@@ -44,9 +44,13 @@ namespace UnityEngine
 			return go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
 		}
 
+		/// <summary>How many times the program was started in this process (each start begins afresh).</summary>
+		public static int Starts { get; private set; }
+
 		/// <summary>Starts the program afresh with the given level, as the engine's player does.</summary>
 		public static void Start(int level)
 		{
+			Starts++;
 			foreach (var go in objects) MarkDestroyed(go);
 			Reset();
 			LoadLevelNow(level, false);
