@@ -262,10 +262,9 @@ public partial class GameManager : Singleton<GameManager>
         UpdateSOMEStatus(SOMEStatus.fetchingInfo);
         UpdateHighScoreListsAfterLogin();
 
-        // The friend list is marked fetched without loading friends. OnUnitySocialFriendsLoaded is
-        // not called on this path.
-        friendListFetched = true;
-        StartCoroutine(GetScoresFromServer());
+        // The friends are loaded; OnUnitySocialFriendsLoaded marks the list fetched and fetches
+        // the scores.
+        Social.localUser.LoadFriends(OnUnitySocialFriendsLoaded);
     }
     private void OnUnitySocialFriendsLoaded(bool success) {
         if (success) {

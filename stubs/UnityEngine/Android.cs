@@ -32,7 +32,10 @@ namespace UnityEngine
 		public ReturnType Call<ReturnType>(string methodName, params object[] args)
 		{
 			if (className == "java.util.Locale" && methodName == "getCountry")
-				return (ReturnType)(object)RegionInfo.CurrentRegion.TwoLetterISORegionName;
+			{
+				string culture = CultureInfo.CurrentUICulture.Name;
+				return (ReturnType)(object)(culture.Contains('-') ? new RegionInfo(culture).TwoLetterISORegionName : "");
+			}
 			throw new InvalidOperationException("No Java method " + className + "." + methodName);
 		}
 

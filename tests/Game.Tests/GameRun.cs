@@ -12,12 +12,15 @@ using Xunit;
 /// </summary>
 public class GameRun {
 	public readonly string DataPath;
+	/// <summary>The run started last: the program in this process.</summary>
+	public static GameRun Current;
 
 	public GameRun(int level = 0, string dataPath = null, string scoresUrl = "http://127.0.0.1:9/scores.php") {
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "javelin-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_DATA", DataPath);
 		Environment.SetEnvironmentVariable("SCORES_URL", scoresUrl);
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		Current = this;
 		Levels.Register();
 		Engine.Start(level);
 		Run("frames 2");
