@@ -122,12 +122,12 @@ public class CompetitionWindowController : WindowController
         // Leaving NomoreCompetitions first keeps Update from starting this routine again on every
         // frame of the animation.
         currentMode = CompetitionWindowMode.None;
-        MoveWindow(this.transform.localPosition, inactivatedTargetPosition, true, moveAnimationTime, true);
+        StartCoroutine(MoveWindow(this.transform.localPosition, inactivatedTargetPosition, true, moveAnimationTime, true));
         // Waiting the full move time means the content changes while the window is off screen,
         // before it slides back in.
         yield return new WaitForSeconds(moveAnimationTime);
         SetWindow();
-        MoveWindow(this.transform.localPosition, activatedTargetPosition, true, moveAnimationTime, true);
+        StartCoroutine(MoveWindow(this.transform.localPosition, activatedTargetPosition, true, moveAnimationTime, true));
     }
 
     /// <summary>

@@ -763,6 +763,7 @@ public partial class GameManager : Singleton<GameManager>
    			isFetchingCompetitor = false;
    			fetchingCompetitorFailed = true;
    			opponentsCompetitionThrows = null;
+   			return;
 		}
 		
 		try
@@ -787,7 +788,8 @@ public partial class GameManager : Singleton<GameManager>
 		CompetitionList.RemoveEntries(targetCompetitionEntry.playerId);
 
 		isFetchingCompetitor = false;
-   		fetchingCompetitorFailed = false;
+   		// Throws that could not be read leave the search failed.
+   		fetchingCompetitorFailed = opponentsCompetitionThrows == null;
    	}
 	
    }

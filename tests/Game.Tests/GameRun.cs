@@ -42,9 +42,16 @@ public class GameRun {
 		}
 	}
 
+	/// <summary>Waits until the swinging javelin stands at the angle, as a player waits for a good angle.</summary>
+	public void WaitForJavelinAngle(float angle) {
+		do {
+			Run("frames 1");
+		} while (Mathf.Abs(Manager.player.javelin.transform.localEulerAngles.z - angle) > 1.2f);
+	}
+
 	/// <summary>A whole throw: the first step at a 45 degree javelin, the run, aim and release, the flight.</summary>
 	public float Throw(int taps = 20, int aimFrames = 15) {
-		Run("frames 88");
+		WaitForJavelinAngle(45f);
 		RunUp(taps);
 		Run("down ThrowButton;frames " + aimFrames + ";up ThrowButton;wait 8");
 		return Score.Instance.score;
