@@ -142,7 +142,7 @@ public static class Prefabs {
 		leaderboardsWindow = Window<ScoresWindowController>("LeaderboardsWindow", "ToggleHighscoreList", "Continue", "InviteFriends", "ShowSocialLeaderboards", "ShowSocialAchievements", "Login");
 		settingsWindow = Window<SettingsWindowController>("SettingsWindow", "ToggleSounds", "ToggleRecording", "AdjustControls", "ChangeLanguage", "ExitGame", "Logout", "RestorePurchases", "Login", "Continue");
 		socialProviderWindow = Window<SocialProviderWindowController>("SocialProviderWindow", "Cancel", "LoginFacebook", "LoginGooglePlayGames", "LoginGameCenter");
-		superSkillInfoWindow = Window<SuperSkillWindowController>("SuperSkillInfoWindow", "ShowDetails", "Continue");
+		superSkillInfoWindow = Window<SuperSkillWindowController>("SuperSkillInfoWindow", "detailsButton:ShowDetails", "Continue", "continueButtonCentered:Continue");
 		superSkillInfoWindow.calculationRowSpacing = 0.5f;
 		trophiesWindow = Window<TrophiesWindowController>("TrophiesWindow", "ShowRules", "Share", "ToggleHighscoreList", "Continue", "InviteFriends", "OpenRankingRules");
 		vitaminsReceivedWindow = Window<VitaminsReceivedWindowController>("VitaminsReceivedWindow", "Continue");

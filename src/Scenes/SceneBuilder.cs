@@ -38,14 +38,16 @@ public static class SceneBuilder {
 	}
 
 	/// <summary>A window prefab with a handler button for each message; a button goes under the
-	/// window's field object named after it (loginButton for Login) when there is one.</summary>
+	/// window's field object named after it (loginButton for Login) or named in \"field:Handler\".</summary>
 	public static T Window<T>(string name, params string[] handlers) where T : WindowController {
 		T window = Build<T>(name, null);
 		window.inactivatedTargetPosition = new Vector3(0f, -30f, 0f);
 		window.activatedTargetPosition = Vector3.zero;
-		foreach (string handler in handlers) {
-			Transform parent = window.transform.FindChild(char.ToLower(handler[0]) + handler.Substring(1) + "Button") ?? window.transform;
-			Button(handler, parent, window.gameObject, handler);
+		foreach (string spec in handlers) {
+			// "field:Handler" puts the button under that field's object.
+			string handler = spec.Substring(spec.IndexOf(':') + 1);
+			string field = spec.Contains(":") ? spec.Substring(0, spec.IndexOf(':')) : char.ToLower(handler[0]) + handler.Substring(1) + "Button";
+			Button(handler, window.transform.FindChild(field) ?? window.transform, window.gameObject, handler);
 		}
 		return window;
 	}

@@ -14,6 +14,8 @@ public class GameRun {
 	public readonly string DataPath;
 	/// <summary>The run started last: the program in this process.</summary>
 	public static GameRun Current;
+	/// <summary>What the program printed (its log lines) since this run started.</summary>
+	public readonly StringWriter Log = new StringWriter();
 
 	public GameRun(int level = 0, string dataPath = null, string scoresUrl = "http://127.0.0.1:9/scores.php") {
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "javelin-test-" + Guid.NewGuid().ToString("N"));
@@ -21,6 +23,7 @@ public class GameRun {
 		Environment.SetEnvironmentVariable("SCORES_URL", scoresUrl);
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Current = this;
+		Console.SetOut(Log);
 		Levels.Register();
 		Engine.Start(level);
 		Run("frames 2");
