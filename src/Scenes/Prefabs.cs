@@ -45,8 +45,7 @@ public static class Prefabs {
 			basicThrower = Thrower("BasicThrower", 365f, 12f);
 			strongThrower = Thrower("StrongThrower", 345f, 13f);
 			fastThrower = Thrower("FastThrower", 385f, 11f);
-			grandStand = Build<GrandStandController>("GrandStand", null);
-			grandStand.gameObject.AddComponent<AudioSource>();
+			grandStand = GrandStand();
 			flags = new GameObject[11];
 			for (int i = 0; i < flags.Length; i++) {
 				flags[i] = Obj("Flag" + i);
@@ -56,6 +55,27 @@ public static class Prefabs {
 		} finally {
 			Engine.BuildingPrefabs = false;
 		}
+	}
+
+	static GrandStandController GrandStand() {
+		GameObject spectator = Obj("Spectator");
+		spectator.AddComponent<SpriteRenderer>();
+		spectator.AddComponent<Animator>();
+		GrandStandController stand = Obj("GrandStand", null, 30f, 0f).AddComponent<GrandStandController>();
+		stand.gameObject.AddComponent<AudioSource>();
+		stand.spectatorPrefabs = new GameObject[] { spectator };
+		stand.minSpectators = 50;
+		stand.maxSpectators = 600;
+		stand.rowStarts = new Transform[3];
+		stand.rowEnds = new Transform[3];
+		for (int row = 0; row < 3; row++) {
+			stand.rowStarts[row] = Obj("RowStart" + row, stand.transform, -20f, 2f + 2f * row).transform;
+			stand.rowEnds[row] = Obj("RowEnd" + row, stand.transform, 60f, 2f + 2f * row).transform;
+		}
+		stand.bgAudio1 = stand.gameObject.AddComponent<AudioSource>();
+		stand.bgAudio2 = stand.gameObject.AddComponent<AudioSource>();
+		Fill(stand);
+		return stand;
 	}
 
 	static JavelinController Javelin(string name, float throwSpeedFactor) {
