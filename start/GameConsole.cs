@@ -22,7 +22,7 @@ public static class GameConsole {
 			case "up": Up(name); Frames(1); break;
 			case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1])); Frames(2); break;
 			case "touch": Drag(Number(words[1]), Number(words[2]), Number(words[1]), Number(words[2]), 0); break;
-			case "drag": Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]), 10); break;
+			case "drag": Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]), 6); break;
 			case "texts": Console.Write(Texts()); break;
 			case "quit": return false;
 			default: Console.WriteLine("Unknown command: " + words[0]); break;

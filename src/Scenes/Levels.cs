@@ -103,11 +103,11 @@ public static class Levels {
 		GameObject throwStartLine = Obj("ThrowStartLine", null, 8f, 0f);
 		Obj("HelpVisualization", throwStartLine.transform);
 
-		ControlButton("RunRightFootButton", anchor, -4f, true);
-		ControlButton("RunLeftFootButton", anchor, -7f, true);
-		Obj("HelpVisualization", ControlButton("ThrowButton", anchor, 7f, false).transform);
+		ControlButton("RunRightFootButton", anchor, -17f, true);
+		ControlButton("RunLeftFootButton", anchor, -23f, true);
+		Obj("HelpVisualization", ControlButton("ThrowButton", anchor, 20f, false).transform);
 
-		Text("SuperSkillText", anchor).transform.localPosition = new Vector3(-6f, 4f, 0f);
+		Text("SuperSkillText", anchor).transform.localPosition = new Vector3(-20f, 12f, 0f);
 		tk2dTextMesh linkText = Text("SuperSkillLinkText", anchor);
 		Obj("TrainingBonusVisualization", linkText.transform);
 		Obj("HelpVisualization", linkText.transform);
@@ -132,7 +132,7 @@ public static class Levels {
 		coachMessage.gameObject.AddComponent<ScaleTextsToFit>().maxWidth = 14f;
 
 		tk2dTextMesh score = Text("Score", anchor);
-		score.transform.localPosition = new Vector3(0f, 3f, 0f);
+		score.transform.localPosition = new Vector3(0f, 10f, 0f);
 		GameObject scoreSysfont = Obj("ScoreSysfont", score.transform);
 		scoreSysfont.AddComponent<MeshRenderer>();
 		scoreSysfont.AddComponent<TextMesh>();
@@ -141,7 +141,7 @@ public static class Levels {
 
 	static tk2dUIItem ControlButton(string name, Transform anchor, float x, bool foot) {
 		tk2dUIItem button = Button(name, anchor);
-		button.transform.localPosition = new Vector3(x, -3.5f, 0f);
+		button.transform.localPosition = new Vector3(x, -11f, 0f);
 		Obj("Sprite", button.transform).AddComponent<tk2dSprite>();
 		Obj("AdjustableControl", button.transform);
 		if (foot) {

@@ -139,7 +139,11 @@ public static class Prefabs {
 		CountrySelectionEntry countryEntry = countrySelectionWindow.countrySelectionList.entryPrefab;
 		countryEntry.gameObject.layer = LayerMask.NameToLayer("CountrySelector");
 		countryEntry.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 1f);
-		countrySelectionWindow.scrollAreaCollider.transform.localScale = new Vector3(40f, 20f, 1f);
+		countrySelectionWindow.scrollAreaCollider.transform.localScale = new Vector3(44f, 26f, 1f);
+		MenuCountrySelectionList countryList = countrySelectionWindow.countrySelectionList;
+		countryList.transform.localPosition = new Vector3(-14f, 12f, 0f);
+		countryList.scrollableArea.contentContainer = countryList.gameObject;
+		countryList.scrollableArea.VisibleAreaLength = 24f;
 		gameInfoWindow = Window<GameInfoWindowController>("GameInfoWindow", "Continue", "PrivacyPolicy", "OpenSelsarenWebsite", "OpenValrerexFacebook", "OpenJavelinMastersFacebook");
 		gameMenuWindow = Window<GameMenuWindowController>("GameMenuWindow", "Settings", "SelsarenGames", "ValrerexGames", "AdjustControls", "GameInfo", "ExitGame", "Logout", "Continue");
 		goodiesWindow = Window<GoodiesWindowController>("GoodiesWindow", "ShowTopLevelMenu", "ShowPlayerGoodiesMenu", "ShowMentalGoodiesMenu", "ShowJavelinsMenu", "ShowShoesMenu",

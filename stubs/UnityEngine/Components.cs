@@ -11,7 +11,7 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public float orthographicSize = 5f;
+		public float orthographicSize = 15f;
 		public static Camera main
 		{
 			get { return GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>(); }
@@ -96,13 +96,15 @@ namespace UnityEngine
 	{
 		public Material sharedMaterial = new Material();
 		public string sortingLayerName = "Default";
+		internal static Vector3 Abs(Vector3 v) { return new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z)); }
+
 		public Bounds bounds
 		{
 			get
 			{
 				var source = gameObject.components.OfType<IBoundsSource>().FirstOrDefault();
 				Bounds local = source?.LocalBounds ?? new Bounds(Vector3.zero, Vector3.zero);
-				return new Bounds(transform.TransformPoint(local.center), Vector3.Scale(local.size, transform.lossyScale));
+				return new Bounds(transform.TransformPoint(local.center), Abs(Vector3.Scale(local.size, transform.lossyScale)));
 			}
 		}
 	}
@@ -196,7 +198,7 @@ namespace UnityEngine
 		public Vector3 size = Vector3.one;
 		public override Bounds bounds
 		{
-			get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); }
+			get { return new Bounds(transform.TransformPoint(center), Renderer.Abs(Vector3.Scale(size, transform.lossyScale))); }
 		}
 		internal override bool Hit(Ray ray, out float distance)
 		{
@@ -288,7 +290,7 @@ namespace UnityEngine
 		public Vector2 size = new Vector2(1, 1);
 		internal Bounds WorldBounds
 		{
-			get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); }
+			get { return new Bounds(transform.TransformPoint(center), Renderer.Abs(Vector3.Scale(size, transform.lossyScale))); }
 		}
 	}
 

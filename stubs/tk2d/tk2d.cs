@@ -108,9 +108,35 @@ public class tk2dUIItem : MonoBehaviour
 
 public class tk2dUIScrollableArea : MonoBehaviour
 {
+	/// <summary>The object that scrolls, and how much of its length shows at once (set by the scene).</summary>
+	public GameObject contentContainer;
+	public float VisibleAreaLength = 10f;
 	float value;
+	Vector3 origin;
+	bool originSet;
+
 	public float ContentLength { get; set; }
-	public float Value { get { return value; } set { this.value = Mathf.Clamp01(value); } }
+	public float Value
+	{
+		get { return value; }
+		set
+		{
+			this.value = Mathf.Clamp01(value);
+			if (contentContainer == null) return;
+			if (!originSet) { origin = contentContainer.transform.localPosition; originSet = true; }
+			contentContainer.transform.localPosition = origin + new Vector3(0f, this.value * Mathf.Max(0f, ContentLength - VisibleAreaLength), 0f);
+		}
+	}
+
+	/// <summary>A finger moving up or down scrolls the content with it.</summary>
+	void Update()
+	{
+		float scrollable = ContentLength - VisibleAreaLength;
+		if (scrollable <= 0f || Camera.main == null) return;
+		foreach (Touch touch in Input.touches)
+			if (touch.phase == TouchPhase.Moved)
+				Value += touch.deltaPosition.y * Camera.main.orthographicSize * 2f / Screen.height / scrollable;
+	}
 }
 
 public class tk2dUITweenItem : MonoBehaviour { }

@@ -1,0 +1,43 @@
+using UnityEngine;
+using Xunit;
+
+public class CountryAndControlsTests {
+
+	static Vector3 ScreenPoint(string name) { return Camera.main.WorldToScreenPoint(GameObject.Find(name).transform.position); }
+
+	static void Touch(GameRun game, Vector3 at, float moveX) {
+		game.Run("drag " + at.x + " " + at.y + " " + (at.x + moveX) + " " + at.y + ";wait 1");
+	}
+
+	[Fact]
+	public void ACountryPickedFromTheGridIsSetShownAndSaved() {
+		var game = new GameRun();
+		game.Run("tap CountryButton;wait 2;drag 700 100 700 600;frames 2");
+		Assert.Equal("US", game.Manager.PlayerCountryCode);
+		Touch(game, ScreenPoint("CountryEntry-FI"), 1f);
+		Assert.Equal("FI", game.Manager.PlayerCountryCode);
+		Assert.Equal("CountryFlag-fi", GameObject.Find("CountryButton").GetComponentInChildren<SpriteRenderer>().sprite.name);
+		Assert.Equal("FI", game.Restart().Manager.PlayerCountryCode);
+	}
+
+	[Fact]
+	public void ATouchThatMovesLessThanThreeMillimetresIsATap() {
+		var game = new GameRun();
+		game.Run("tap CountryButton;wait 2");
+		Touch(game, ScreenPoint("CountryEntry-AD"), 27f);
+		Assert.Equal("US", game.Manager.PlayerCountryCode);
+		Touch(game, ScreenPoint("CountryEntry-AD"), 25f);
+		Assert.Equal("AD", game.Manager.PlayerCountryCode);
+	}
+
+	[Fact]
+	public void AThrowButtonMovedInAdjustingStaysThereForTheNextThrows() {
+		var game = new GameRun();
+		game.Run("tap GameMenuButton;wait 1;tap AdjustControls;wait 1");
+		Vector3 from = ScreenPoint("ThrowButton");
+		game.Run("drag " + from.x + " " + from.y + " " + (from.x - 100) + " " + from.y + ";tap Continue;wait 1");
+		game = game.Restart();
+		Assert.Equal(from.x - 100, ScreenPoint("ThrowButton").x, 1);
+		Assert.Equal(from.y, ScreenPoint("ThrowButton").y, 1);
+	}
+}
