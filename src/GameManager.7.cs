@@ -602,7 +602,7 @@ public partial class GameManager : Singleton<GameManager>
             null,
             string.Empty,
             string.Empty,
-            null
+            FBInviteCallback
         );
     }
     /// <summary>
