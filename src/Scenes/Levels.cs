@@ -79,7 +79,7 @@ public static class Levels {
 		gm.competitionFinishedWindowPrefab = Prefabs.competitionFinishedWindow;
 		gm.vitaminsReceivedWindowPrefab = Prefabs.vitaminsReceivedWindow;
 
-		GameObject camera = Obj("Main Camera", null, -15f, 3f);
+		GameObject camera = Obj("Main Camera");
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(-15f, 3f, -10f);
 		camera.AddComponent<Camera>();

@@ -154,10 +154,9 @@ namespace UnityEngine
 
 		List<Particle> particles = new List<Particle>();
 		public bool enableEmission = true;
-		public bool isPlaying { get; private set; }
 		public int particleCount { get { return particles.Count; } }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 		public void Clear() { particles.Clear(); }
 		public void Emit(int count) { for (int i = 0; i < count; i++) particles.Add(new Particle { position = transform.position }); }
 		public int GetParticles(Particle[] into)

@@ -104,7 +104,7 @@ namespace UnityEngine
 			foreach (var mb in Running()) CallMessage(mb, "Update", null);
 			foreach (var mb in ActiveComponents().OfType<MonoBehaviour>().ToList())
 			{
-				foreach (var c in mb.coroutines.ToList()) if (!endOfFrame.Contains(c)) Resume(c, false);
+				foreach (var c in mb.coroutines.ToList()) if (!endOfFrame.Contains(c)) Resume(c);
 				foreach (var inv in mb.invokes.Where(i => i.Key <= Time.time).ToList())
 				{
 					mb.invokes.Remove(inv);
@@ -189,13 +189,12 @@ namespace UnityEngine
 			return c;
 		}
 
-		static void Resume(Coroutine c, bool endOfFrameCall)
+		static void Resume(Coroutine c)
 		{
-			if (c.done) return;
+			if (c.done || c.steppedFrame == Time.frameCount) return;
 			switch (c.waitingFor)
 			{
 				case WaitForSeconds w: if (Time.time < c.resumeAt) return; break;
-				case WaitForRealSeconds w: if (Time.realtimeSinceStartup < c.resumeAt) return; break;
 				case Coroutine inner: if (!inner.done) return; break;
 			}
 			Step(c);
@@ -203,6 +202,7 @@ namespace UnityEngine
 
 		static void Step(Coroutine c)
 		{
+			c.steppedFrame = Time.frameCount;
 			while (c.stack.Count > 0)
 			{
 				if (c.owner.destroyed) break;
@@ -215,7 +215,6 @@ namespace UnityEngine
 				c.waitingFor = y;
 				if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
 				if (y is WaitForSeconds w) c.resumeAt = Time.time + w.seconds;
-				if (y is WaitForRealSeconds r) c.resumeAt = Time.realtimeSinceStartup + r.seconds;
 				if (y is WaitForEndOfFrame) endOfFrame.Add(c);
 				return;
 			}
@@ -358,12 +357,6 @@ namespace UnityEngine
 	{
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
-	/// <summary>Waits in unscaled time (used by the iTween stand-in's ignoretimescale).</summary>
-	internal class WaitForRealSeconds
-	{
-		internal float seconds;
-		public WaitForRealSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public class WaitForEndOfFrame { }
 }

@@ -180,6 +180,7 @@ namespace UnityEngine
 		internal MonoBehaviour owner;
 		internal object waitingFor;
 		internal float resumeAt;
+		internal int steppedFrame;
 		internal bool done;
 	}
 
@@ -221,8 +222,6 @@ namespace UnityEngine
 			if (!owner.isAsset && wasActive != owner.activeInHierarchy) Engine.HierarchyActivated(owner, !wasActive);
 		}
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
 		public Transform Find(string name)

@@ -60,7 +60,6 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { down.Add(key); }
 		/// <summary>Queues the touches of the coming frames, one array a frame.</summary>
 		public static void QueueTouches(IEnumerable<Touch[]> frames) { foreach (var f in frames) touchFrames.Enqueue(f); }
-		public static bool PendingTouches { get { return touchFrames.Count > 0; } }
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
