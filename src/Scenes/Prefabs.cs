@@ -153,6 +153,11 @@ public static class Prefabs {
 			"ActivateAdvancedJavelin", "ActivateProJavelin", "ActivateSuperJavelin", "ActivateBasicThrower", "ActivateStrongThrower", "ActivateFastThrower", "ActivateBasicShoes",
 			"ActivateAdvancedShoes", "ActivateProShoes", "ActivateSuperShoes", "DisableRage", "DisableZen", "Continue");
 		goodiesWindow.useDevelopmentLimits = false;
+		// A line starts as not available; SetAvailability switches it to available.
+		foreach (GoodieLineController line in goodiesWindow.GetComponentsInChildren<GoodieLineController>()) {
+			line.nameTextAvailable.gameObject.SetActive(false);
+			line.availabilityTextAvailable.gameObject.SetActive(false);
+		}
 		languageWindow = Window<LanguageWindowController>("LanguageWindow", "Continue");
 		languageWindow.langFrench = "Français";
 		languageWindow.langSpanish = "Español";
