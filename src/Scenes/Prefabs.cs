@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using static SceneBuilder;
 
@@ -127,13 +128,20 @@ public static class Prefabs {
 	}
 
 	static void Windows() {
-		resultWindow = Window<ResultWindowController>("ResultWindow", "Continue", "ShowLeaderBoards", "ShareResults", "ShowVideo", "Login");
+		resultWindow = Window<ResultWindowController>("ResultWindow", "buttonsContainer:Continue", "buttonsContainer:ShowLeaderBoards", "buttonsContainer:ShareResults", "videoButton:ShowVideo", "loginTextButton:Login");
+		Nest(resultWindow, "buttonsContainer", "videoButton", "novideoButton");
+		Nest(resultWindow, "loginTextButton", "loginText", "loginLinkText");
 		resultWindow.contentMover.text = resultWindow.headingText;
 		resultWindow.contentMover.content = new Transform[] { resultWindow.dailyBestText.transform, resultWindow.bestEverText.transform, resultWindow.worldTopText.transform };
-		competitionResultWindow = Window<CompetitionResultWindowController>("CompetitionResultWindow", "Continue", "ShowVideo", "ShareResults");
-		competitionFinishedWindow = Window<CompetitionFinishedWindowController>("CompetitionFinishedWindow", "Continue", "ShareResults");
+		competitionResultWindow = Window<CompetitionResultWindowController>("CompetitionResultWindow", "Continue", "videoButton:ShowVideo", "buttonsContainer:ShareResults");
+		Nest(competitionResultWindow, "buttonsContainer", "continueButton", "videoButton", "novideoButton");
+		competitionFinishedWindow = Window<CompetitionFinishedWindowController>("CompetitionFinishedWindow", "buttonsContainer:Continue", "buttonsContainer:ShareResults");
 		competitionFinishedWindow.gameObject.AddComponent<AudioSource>();
-		competitionWindow = Window<CompetitionWindowController>("CompetitionWindow", "Cancel", "Continue", "StartCompetition", "StartAlone", "LoginPlayer", "ShowVitaminsMenu");
+		competitionWindow = Window<CompetitionWindowController>("CompetitionWindow", "Cancel", "Continue", "startButton:StartCompetition", "StartAlone",
+			"nomoreContent:LoginPlayer", "nomoreContent:ShowVitaminsMenu");
+		Nest(competitionWindow, "normalContent", "*");
+		Translate(competitionWindow.searchingCompetitorText, "Competition_Searching competitor");
+		Translate(competitionWindow.searchFailedText, "Competition_Search failed");
 		controlsAdjustWindow = Window<ControlsAdjustWindowController>("ControlsAdjustWindow", "Continue");
 		countrySelectionWindow = Window<CountrySelectionWindowController>("CountrySelectionWindow", "Continue");
 		CountrySelectionEntry countryEntry = countrySelectionWindow.countrySelectionList.entryPrefab;
@@ -146,12 +154,29 @@ public static class Prefabs {
 		countryList.scrollableArea.VisibleAreaLength = 24f;
 		gameInfoWindow = Window<GameInfoWindowController>("GameInfoWindow", "Continue", "PrivacyPolicy", "OpenSelsarenWebsite", "OpenValrerexFacebook", "OpenJavelinMastersFacebook");
 		gameMenuWindow = Window<GameMenuWindowController>("GameMenuWindow", "Settings", "SelsarenGames", "ValrerexGames", "AdjustControls", "GameInfo", "ExitGame", "Logout", "Continue");
-		goodiesWindow = Window<GoodiesWindowController>("GoodiesWindow", "ShowTopLevelMenu", "ShowPlayerGoodiesMenu", "ShowMentalGoodiesMenu", "ShowJavelinsMenu", "ShowShoesMenu",
-			"ShowClothesMenu", "ShowRageMenu", "ShowZenMenu", "ShowVitaminsMenu", "ShowBasicThrowerMenu", "ShowStrongThrowerMenu", "ShowFastThrowerMenu", "ShowGrandStandMenu",
-			"ShowBasicJavelinMenu", "ShowAdvancedJavelinMenu", "ShowProJavelinMenu", "ShowSuperJavelinMenu", "ShowBasicShoesMenu", "ShowAdvancedShoesMenu", "ShowProShoesMenu",
-			"ShowSuperShoesMenu", "ActivateRage", "ActivateZen", "ActivateVitamins", "BackFromVitaminsMenu", "ActivateGrandStand", "DisableGrandStand", "ActivateBasicJavelin",
-			"ActivateAdvancedJavelin", "ActivateProJavelin", "ActivateSuperJavelin", "ActivateBasicThrower", "ActivateStrongThrower", "ActivateFastThrower", "ActivateBasicShoes",
-			"ActivateAdvancedShoes", "ActivateProShoes", "ActivateSuperShoes", "DisableRage", "DisableZen", "Continue");
+		goodiesWindow = Window<GoodiesWindowController>("GoodiesWindow", "Continue", "topLevelContent:ShowPlayerGoodiesMenu", "topLevelContent:ShowMentalGoodiesMenu",
+			"topLevelContent:ShowJavelinsMenu", "topLevelContent:ShowShoesMenu", "topLevelContent:ShowClothesMenu", "vitaminsContent:BackFromVitaminsMenu",
+			"playerGoodiesContent,mentalGoodiesContent,javelinsGoodiesContent,shoesGoodiesContent:ShowTopLevelMenu", "ActivateRage", "ActivateZen", "ActivateVitamins",
+			"ActivateGrandStand", "DisableGrandStand", "ActivateBasicJavelin", "ActivateAdvancedJavelin", "ActivateProJavelin", "ActivateSuperJavelin", "ActivateBasicThrower",
+			"ActivateStrongThrower", "ActivateFastThrower", "ActivateBasicShoes", "ActivateAdvancedShoes", "ActivateProShoes", "ActivateSuperShoes", "DisableRage", "DisableZen");
+		// Each list page holds its goodie lines, each line opens its goodie's page, and each goodie's
+		// page holds its buttons and rule text and leads back to the list.
+		string[][] lists = {
+			new[] { "playerGoodiesContent", "ShowPlayerGoodiesMenu", "BasicThrower", "StrongThrower", "FastThrower" },
+			new[] { "mentalGoodiesContent", "ShowMentalGoodiesMenu", "Rage", "GrandStand", "Zen", "Vitamins" },
+			new[] { "javelinsGoodiesContent", "ShowJavelinsMenu", "BasicJavelin", "AdvancedJavelin", "ProJavelin", "SuperJavelin" },
+			new[] { "shoesGoodiesContent", "ShowShoesMenu", "BasicShoes", "AdvancedShoes", "ProShoes", "SuperShoes" } };
+		foreach (string[] list in lists) {
+			foreach (string goodie in list.Skip(2)) {
+				string field = char.ToLower(goodie[0]) + goodie.Substring(1);
+				Nest(goodiesWindow, list[0], field + "GoodieLine");
+				Nest(goodiesWindow, field + "Content", "activate" + goodie + "Button", "disabledActivate" + goodie + "Button", "disable" + goodie + "Button", field + "ActivationRuleText");
+				Button("Show" + goodie + "Menu", Part(goodiesWindow, field + "GoodieLine"), goodiesWindow.gameObject, "Show" + goodie + "Menu");
+				if (goodie != "Vitamins") {
+					Button(list[1], Part(goodiesWindow, field + "Content"), goodiesWindow.gameObject, list[1]);
+				}
+			}
+		}
 		goodiesWindow.useDevelopmentLimits = false;
 		// A line starts as not available; SetAvailability switches it to available.
 		foreach (GoodieLineController line in goodiesWindow.GetComponentsInChildren<GoodieLineController>()) {
@@ -168,12 +193,19 @@ public static class Prefabs {
 		languageEntry.AddComponent<tk2dUIItem>();
 		Fill(languageEntry.AddComponent<LanguageSelectionEntry>(), 0, "langWindowController");
 		rateWindow = Window<RateWindowController>("RateWindow", "Rate", "Later");
-		leaderboardsWindow = Window<ScoresWindowController>("LeaderboardsWindow", "ToggleHighscoreList", "Continue", "InviteFriends", "ShowSocialLeaderboards", "ShowSocialAchievements", "Login");
-		settingsWindow = Window<SettingsWindowController>("SettingsWindow", "ToggleSounds", "ToggleRecording", "AdjustControls", "ChangeLanguage", "ExitGame", "Logout", "RestorePurchases", "Login", "Continue");
-		socialProviderWindow = Window<SocialProviderWindowController>("SocialProviderWindow", "Cancel", "LoginFacebook", "LoginGooglePlayGames", "LoginGameCenter");
+		leaderboardsWindow = Window<ScoresWindowController>("LeaderboardsWindow", "nextHighScoreListButton:ToggleHighscoreList", "Continue", "InviteFriends",
+			"googlePlayGamesLeaderboardsButton:ShowSocialLeaderboards", "googlePlayGamesAchievementsButton,gameCenterAchievementsButton:ShowSocialAchievements", "loginFacebookButton:Login");
+		Translate(leaderboardsWindow.loginFacebookInfoText, "Result_Login for Friend Scores");
+		settingsWindow = Window<SettingsWindowController>("SettingsWindow", "enableSoundsButton,disableSoundsButton:ToggleSounds", "enableRecordingButton,disableRecordingButton:ToggleRecording", "AdjustControls", "ChangeLanguage", "ExitGame", "Logout", "RestorePurchases", "Login", "Continue");
+		socialProviderWindow = Window<SocialProviderWindowController>("SocialProviderWindow", "Cancel", "facebookLoginButton:LoginFacebook", "googlePlayGamesLoginButton:LoginGooglePlayGames",
+			"gameCenterLoginButton:LoginGameCenter");
+		Translate(socialProviderWindow.infoText, "Social_Login info");
 		superSkillInfoWindow = Window<SuperSkillWindowController>("SuperSkillInfoWindow", "detailsButton:ShowDetails", "Continue", "continueButtonCentered:Continue");
 		superSkillInfoWindow.calculationRowSpacing = 0.5f;
-		trophiesWindow = Window<TrophiesWindowController>("TrophiesWindow", "ShowRules", "Share", "ToggleHighscoreList", "Continue", "InviteFriends", "OpenRankingRules");
+		Nest(superSkillInfoWindow, "calculationScrollArea", "calculationContent", "calculationText");
+		trophiesWindow = Window<TrophiesWindowController>("TrophiesWindow", "rulesButton:ShowRules", "Share", "buttonsContainer:ToggleHighscoreList", "Continue",
+			"buttonsContainer:InviteFriends", "infoText:OpenRankingRules");
+		Nest(trophiesWindow, "buttonsContainer", "shareButton", "rulesButton", "continueButton", "nextTopButtonText");
 		vitaminsReceivedWindow = Window<VitaminsReceivedWindowController>("VitaminsReceivedWindow", "Continue");
 	}
 }

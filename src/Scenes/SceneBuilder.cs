@@ -38,18 +38,47 @@ public static class SceneBuilder {
 	}
 
 	/// <summary>A window prefab with a handler button for each message; a button goes under the
-	/// window's field object named after it (loginButton for Login) or named in \"field:Handler\".</summary>
+	/// window's field object named after it (loginButton for Login) or under each field named in
+	/// "field,field:Handler".</summary>
 	public static T Window<T>(string name, params string[] handlers) where T : WindowController {
 		T window = Build<T>(name, null);
 		window.inactivatedTargetPosition = new Vector3(0f, -30f, 0f);
 		window.activatedTargetPosition = Vector3.zero;
 		foreach (string spec in handlers) {
-			// "field:Handler" puts the button under that field's object.
 			string handler = spec.Substring(spec.IndexOf(':') + 1);
-			string field = spec.Contains(":") ? spec.Substring(0, spec.IndexOf(':')) : char.ToLower(handler[0]) + handler.Substring(1) + "Button";
-			Button(handler, window.transform.FindChild(field) ?? window.transform, window.gameObject, handler);
+			string fields = spec.Contains(":") ? spec.Substring(0, spec.IndexOf(':')) : char.ToLower(handler[0]) + handler.Substring(1) + "Button";
+			foreach (string field in fields.Split(',')) {
+				Button(handler, Part(window, field) ?? window.transform, window.gameObject, handler);
+			}
 		}
 		return window;
+	}
+
+	/// <summary>Puts the objects of the named fields under the object of field parent, as the
+	/// prefab nested them; "*" stands for every other field object still at the owner's root,
+	/// pages (...Content) aside.</summary>
+	public static void Nest(Component owner, string parent, params string[] fields) {
+		Transform to = Part(owner, parent);
+		bool all = fields.Contains("*");
+		foreach (string field in all ? owner.GetType().GetFields().Select(f => f.Name).ToArray() : fields) {
+			Transform part = Part(owner, field);
+			if (part != null && part != to && part.parent == owner.transform && !(all && field.EndsWith("Content"))) {
+				part.parent = to;
+			}
+		}
+	}
+
+	/// <summary>The transform of the owner's object field, or null.</summary>
+	public static Transform Part(Component owner, string field) {
+		object value = owner.GetType().GetField(field)?.GetValue(owner);
+		return (value as GameObject)?.transform ?? (value as Component)?.transform;
+	}
+
+	/// <summary>Makes the text mesh show the text of key in the chosen language.</summary>
+	public static void Translate(tk2dTextMesh mesh, string key) {
+		TranslateTK2DTextMesh translation = mesh.gameObject.AddComponent<TranslateTK2DTextMesh>();
+		translation.textMesh = mesh;
+		translation.translationKey = key;
 	}
 
 	public static T Build<T>(string name, Transform parent, params string[] skip) where T : Component {

@@ -33,7 +33,7 @@ public class CompetitionTests {
 		var (row, distances) = OpponentsRow();
 		using (var server = new ScoresServerRun(new List<Row> { row })) {
 			GameRun game = ReadyToCompete(server);
-			Assert.Contains("CompetitionWindow(Clone)/competitorNameText: Kim P", game.Texts);
+			Assert.Contains("CompetitionWindow(Clone)/normalContent/competitorNameText: Kim P", game.Texts);
 			game.Run("tap StartCompetition;wait 3");
 			Assert.Equal(GameManager.CompetitionMode.VSOne, game.Manager.currentCompetitionMode);
 			var opponents = new List<float>();
@@ -83,6 +83,15 @@ public class CompetitionTests {
 			gm.FetchCompetitor();
 			Assert.True(gm.FetchingCompetitorFailed());
 		}
+	}
+
+	[Fact]
+	public void AFailedSearchSaysSoAndOffersNoStart() {
+		var game = new GameRun();
+		game.Throw();
+		game.Run("tap Continue;wait 3;tap CompetitionButton;wait 4");
+		Assert.Contains("normalContent/searchFailedText: No competitor found", game.Texts);
+		Assert.Null(GameConsole.Item("StartCompetition"));
 	}
 
 	[Fact]

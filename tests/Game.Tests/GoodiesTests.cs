@@ -39,6 +39,21 @@ public class GoodiesTests {
 	}
 
 	[Fact]
+	public void AGoodiesPageOffersOnlyItsOwnButtonsAndWhatTheSkillUnlocks() {
+		var game = new GameRun();
+		game.Manager.player.superSkill = 400f;
+		game.Run("tap GoodiesButton;wait 1");
+		Assert.Null(GameConsole.Item("ActivateSuperShoes"));
+		game.Run("tap ShowShoesMenu;wait 1");
+		Assert.Null(GameConsole.Item("ActivateSuperShoes"));
+		game.Run("tap ShowSuperShoesMenu;wait 1");
+		Assert.Null(GameConsole.Item("ActivateSuperShoes"));
+		Assert.DoesNotContain("GoodieLine", game.Texts);
+		game.Run("tap ShowShoesMenu;wait 1;tap ShowBasicShoesMenu;wait 1;tap ActivateBasicShoes;wait 1");
+		Assert.Equal(GameManager.ShoeType.BasicShoes, game.Manager.currentShoeType);
+	}
+
+	[Fact]
 	public void TheVitaminsStayUnpaidAndAdsStillShow() {
 		var game = new GameRun();
 		game.Run("tap GoodiesButton;wait 1;tap ShowMentalGoodiesMenu;wait 1;tap ShowVitaminsMenu;wait 1;tap ActivateVitamins;wait 1");

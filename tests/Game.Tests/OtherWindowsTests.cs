@@ -68,7 +68,9 @@ public class OtherWindowsTests {
 	[Fact]
 	public void WithRecordingOnAThrowIsRecordedAndItsVideoPlays() {
 		var game = new GameRun();
-		game.Run("tap GameMenuButton;wait 1;tap Settings;wait 1;tap ToggleRecording;frames 2;tap Continue;wait 1");
+		game.Throw();
+		Assert.Null(GameConsole.Item("ShowVideo"));
+		game.Run("tap Continue;wait 3;tap GameMenuButton;wait 1;tap Settings;wait 1;tap ToggleRecording;frames 2;tap Continue;wait 1");
 		Assert.True(game.Manager.IsRecordingEnabled());
 		game.Throw();
 		Assert.Contains("Everyplay.StartRecording", game.Log.ToString());
