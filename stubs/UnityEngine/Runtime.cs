@@ -129,10 +129,11 @@ namespace UnityEngine
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 		public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
 
-		/// <summary>Nothing is drawn here, so the screenshot is a blank PNG of the screen's size.</summary>
+		/// <summary>Nothing is drawn here, so the screenshot is a blank PNG of the screen's size times superSize.</summary>
 		public static void CaptureScreenshot(string filename, int superSize)
 		{
-			var texture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+			int scale = Math.Max(1, superSize);
+			var texture = new Texture2D(Screen.width * scale, Screen.height * scale, TextureFormat.RGB24, false);
 			File.WriteAllBytes(filename, texture.EncodeToPNG());
 			Debug.Log("CaptureScreenshot " + filename);
 		}

@@ -84,6 +84,8 @@ public class OtherWindowsTests {
 		game.Run("touch 640 360");
 		byte[] png = File.ReadAllBytes(Path.Combine(game.DataPath, "screenshot.png"));
 		Assert.Equal(0x89, png[0]);
-		Assert.True(new Texture2D(1, 1, TextureFormat.RGB24, false).LoadImage(png));
+		var screenshot = new Texture2D(1, 1, TextureFormat.RGB24, false);
+		Assert.True(screenshot.LoadImage(png));
+		Assert.Equal((2560, 1440), (screenshot.width, screenshot.height));
 	}
 }
