@@ -62,7 +62,7 @@ public static class SceneBuilder {
 		bool all = fields.Contains("*");
 		foreach (string field in all ? owner.GetType().GetFields().Select(f => f.Name).ToArray() : fields) {
 			Transform part = Part(owner, field);
-			if (part != null && part != to && part.parent == owner.transform && !(all && field.EndsWith("Content"))) {
+			if (part != null && part.parent == owner.transform && !(all && field.EndsWith("Content"))) {
 				part.parent = to;
 			}
 		}
