@@ -410,10 +410,10 @@ public partial class GameManager : Singleton<GameManager>
 
     if(distanceMm > 26.5f)
     {
-      // The excess is a fraction of the target. Example: 31.8 mm gives 31.8 / 26.5 - 1 = 0.2, so
-      // the left button moves 20% of the world-space gap, which leaves about 25.4 mm.
+      // The excess is a fraction of the gap. Example: 31.8 mm gives 1 - 26.5 / 31.8 = 1/6, so
+      // the left button moves a sixth of the world-space gap, which leaves 26.5 mm.
       float percentFromTarget = 
-        distanceMm/26.5f-1f;
+        1f-26.5f/distanceMm;
       
       Vector3 moveVector = rightButton.transform.position - leftButton.transform.position;
       
@@ -448,10 +448,10 @@ public partial class GameManager : Singleton<GameManager>
     
     Vector2 screenPointCenter  = Camera.main.WorldToScreenPoint(bcenter);
     // Measures from the collider centre to its right edge, using the x extent, which is half the
-    // width.
+    // width, so the diameter is twice that.
     Vector2 screenPointEdge    = Camera.main.WorldToScreenPoint(bcenter + new Vector3(bextents, 0f, 0f));
 
-    float   diameterPx         = (screenPointCenter-screenPointEdge).magnitude;
+    float   diameterPx         = 2f*(screenPointCenter-screenPointEdge).magnitude;
     float   diameterMm         = (diameterPx/referenceImageDp)*25.4f;
 
     // Example: at 320 dpi a 1920 px screen is 152.4 mm tall, a quarter of that is 38.1 mm, and a

@@ -8,7 +8,7 @@ using Facebook.MiniJSON;
 public partial class GameManager : Singleton<GameManager> {
 	/// <summary>
 	/// Slows time to 0.8 and audio pitch to 0.6, fades the effect in over 1 s, holds it, then fades
-	/// it and the slowdown out over 1 s.
+	/// it and the slowdown out over 1 s and restores normal time and pitch.
 	/// </summary>
 	IEnumerator ControlZenIntensity() {
 		float zenTimeScale = 0.8f;
@@ -48,6 +48,12 @@ public partial class GameManager : Singleton<GameManager> {
 			// Time scale eases back from 0.8 to 1 over the same second the effect fades out.
 			SetTimeScale(Mathf.Lerp(zenTimeScale, 1.0f, (Time.time - fadeOutStartTime)/fadeInTime));
 			yield return true;
+		}
+		SetTimeScale(1.0f);
+		foreach (AudioSource source in audioSources) {
+			if (source != null) {
+				source.pitch = 1.0f;
+			}
 		}
 		if (Singleton<Score>.Instance.ShowingRage() || Singleton<Score>.Instance.ShowingZen()) {
 			Singleton<Score>.Instance.SetText(STools.GetTextValue("Game_Throw!"));

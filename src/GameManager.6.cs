@@ -778,9 +778,9 @@ public partial class GameManager : Singleton<GameManager>
 			scoreInfo.performedAt = worldDailyTopEntry.performedAt;
 			scoreInfo.appData = worldDailyTopEntry.appData;
 			scoresToSend.Add(scoreInfo);
-			if (scoreInfo.score > maxScore)
+			if (scoreInfo.topScore > maxScore)
 			{
-				maxScore = scoreInfo.score;
+				maxScore = scoreInfo.topScore;
 			}
 		}
 
@@ -793,9 +793,9 @@ public partial class GameManager : Singleton<GameManager>
 			scoreInfo.performedAt = worldAlltimeTopEntry.performedAt;
 			scoreInfo.appData = worldAlltimeTopEntry.appData;
 			scoresToSend.Add(scoreInfo);
-			if (scoreInfo.score > maxScore)
+			if (scoreInfo.topScore > maxScore)
 			{
-				maxScore = scoreInfo.score;
+				maxScore = scoreInfo.topScore;
 			}
 		}
 
@@ -808,9 +808,9 @@ public partial class GameManager : Singleton<GameManager>
 			scoreInfo.appData = countryDailyTopEntry.appData;
 			scoreInfo.performedAt = countryDailyTopEntry.performedAt;
 			scoresToSend.Add(scoreInfo);
-			if (scoreInfo.score > maxScore)
+			if (scoreInfo.topScore > maxScore)
 			{
-				maxScore = scoreInfo.score;
+				maxScore = scoreInfo.topScore;
 			}
 		}
 		

@@ -303,7 +303,7 @@ public class CompetitionThrowRecord{
 	public int[] TapHundredths
 	{
 		get{
-			// Null and empty both map to null, in both directions.
+			// Null and empty both read as null, and are set as an empty array.
 			if(tapTimes==null || tapTimes.Length==0)
 				return null;
 			int[] hundredths = new int[tapTimes.Length];
@@ -314,7 +314,7 @@ public class CompetitionThrowRecord{
 		set{
 			if(value==null || value.Length==0)
 			{
-				tapTimes = null;
+				tapTimes = new float[0];
 				return;
 			}
 			tapTimes = new float[value.Length];

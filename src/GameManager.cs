@@ -458,12 +458,12 @@ public partial class GameManager : Singleton<GameManager> {
 	
 	private void SetCountryButtonFlag () {
 		if (countryButton != null) {
-			// The button is activated briefly so GetComponentInChildren can find the
-			// SpriteRenderer, since it skips inactive children by default. The earlier active
-			// state is then restored.
-			bool wasActive = countryButton.gameObject.activeInHierarchy;
+			// The button is activated briefly and the SpriteRenderer is looked up with inactive
+			// children included, so a hidden parent does not hide it. The button's own earlier
+			// active state is then restored.
+			bool wasActive = countryButton.gameObject.activeSelf;
 			countryButton.gameObject.SetActive(true);
-			SpriteRenderer spriteRenderer = countryButton.gameObject.GetComponentInChildren<SpriteRenderer>();
+			SpriteRenderer spriteRenderer = countryButton.gameObject.GetComponentsInChildren<SpriteRenderer>(true)[0];
 			spriteRenderer.sprite = Singleton<GameManager>.Instance.GetCountryFlagSprite(playerCountryCode);
 			
 			countryButton.gameObject.SetActive(wasActive);

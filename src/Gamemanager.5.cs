@@ -170,7 +170,7 @@ public partial class GameManager : Singleton<GameManager>
 	{
 		DateTime utcTime = DateTime.UtcNow;
 		int daysDiff = -1 - daysInHistory;
-		if (utcTime.Day < DateTime.Now.Day || utcTime.Month < DateTime.Now.Month || (utcTime.Day == DateTime.Now.Day && (utcTime.Hour < 15 || (utcTime.Hour == 15 && utcTime.Minute < 10))))
+		if (utcTime.Date < DateTime.Now.Date || (utcTime.Day == DateTime.Now.Day && (utcTime.Hour < 15 || (utcTime.Hour == 15 && utcTime.Minute < 10))))
 		{
 			// not yet time to fetch today's ranking top, so fetch yesterday's instead
 			daysDiff = -2 - daysInHistory;
@@ -489,7 +489,7 @@ public partial class GameManager : Singleton<GameManager>
 		   	GA.API.Design.NewEvent("Competition:Lost", (float) CSM);   		
    		}
    		
-   		if (playersCompetitionThrows.Count != (opponentsCompetitionThrows.Count))
+   		if (opponentsCompetitionThrows != null && playersCompetitionThrows.Count != (opponentsCompetitionThrows.Count))
    		{
    			ResetCompetition();
    			return;
@@ -577,7 +577,7 @@ public partial class GameManager : Singleton<GameManager>
    		record.throwPosition = ((long) throwData["tp"]) / 100.0f;
    		record.result = ((long) throwData["s"]) / 100.0f;
    		
-   		List<object> l = (List<object>) throwData["taps"];
+   		List<object> l = (List<object>) throwData["taps"] ?? new List<object>();
    		int[] taps = new int[l.Count];
    		for (int i = 0; i < l.Count; i++)
    		{

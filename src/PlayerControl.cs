@@ -992,10 +992,10 @@ public class PlayerControl : Singleton<PlayerControl> {
                                                rigidbody2D.velocity.x * Time.deltaTime - throwStartLine.transform.position.x -
                                                simulatedThrow.aimError);
 
-                // As a fallback, the throw is pressed 1 s after the last recorded tap, and it is
-                // released after 1.5 s.
+                // As a fallback, the throw is pressed 1 s after the last recorded tap (or the first
+                // step, when no tap was recorded), and it is released after 1.5 s.
                 if (distanceStraight < distanceNext ||
-                    simulationTapIndex == simulatedThrow.tapTimes.Length && Time.time - runStartTime - simulatedThrow.tapTimes[simulationTapIndex - 1] > 1f) {
+                    simulationTapIndex == simulatedThrow.tapTimes.Length && Time.time - runStartTime - (simulationTapIndex > 0 ? simulatedThrow.tapTimes[simulationTapIndex - 1] : 0f) > 1f) {
                     throwButtonPressed = true;
                     simulationThrowbuttonPressed = true;
                 }
@@ -1007,7 +1007,7 @@ public class PlayerControl : Singleton<PlayerControl> {
                                                rigidbody2D.velocity.x * Time.deltaTime - simulatedThrow.throwPosition);
 
                 if (distanceStraight < distanceNext || simulationTapIndex == simulatedThrow.tapTimes.Length && 
-                    Time.time - runStartTime - simulatedThrow.tapTimes[simulationTapIndex - 1] > 1.5f) {
+                    Time.time - runStartTime - (simulationTapIndex > 0 ? simulatedThrow.tapTimes[simulationTapIndex - 1] : 0f) > 1.5f) {
                     throwButtonReleased = true;
                     simulationThrowbuttonReleased = true;
                 }

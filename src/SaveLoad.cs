@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
@@ -84,7 +85,7 @@ public class SaveLoad : MonoBehaviour {
                 if ( !string.IsNullOrEmpty( superSkillStr ) ) {
                     superSkillStr += ",";
                 }
-                superSkillStr += date + ":" + gm.superSkillDistances[date];
+                superSkillStr += date + ":" + gm.superSkillDistances[date].ToString( CultureInfo.InvariantCulture );
             }
             // Bonuses follow the same rule as distances. A bonus is skipped when its check fails,
             // even if the distance for that day was kept.
@@ -92,7 +93,7 @@ public class SaveLoad : MonoBehaviour {
                 if ( !string.IsNullOrEmpty( superSkillBonusStr ) ) {
                     superSkillBonusStr += ",";
                 }
-                superSkillBonusStr += date + ":" + gm.superSkillBonuses[date];
+                superSkillBonusStr += date + ":" + gm.superSkillBonuses[date].ToString( CultureInfo.InvariantCulture );
             }
             dt = dt.AddDays( -1 );
         }
@@ -104,7 +105,7 @@ public class SaveLoad : MonoBehaviour {
             }
             // Entries are written as "id:score" joined by commas. An id containing ':' or ','
             // splits into the wrong number of parts on load and that entry is skipped.
-            doneCompsStr += e.playerId + ":" + e.score.ToString();
+            doneCompsStr += e.playerId + ":" + e.score.ToString( CultureInfo.InvariantCulture );
         }
         PlayerPrefs.SetString( "DC", doneCompsStr );
 
@@ -113,7 +114,7 @@ public class SaveLoad : MonoBehaviour {
             if ( !string.IsNullOrEmpty( doneFriendCompsStr ) ) {
                 doneFriendCompsStr += ",";
             }
-            doneFriendCompsStr += e.playerId + ":" + e.score.ToString();
+            doneFriendCompsStr += e.playerId + ":" + e.score.ToString( CultureInfo.InvariantCulture );
         }
         PlayerPrefs.SetString( "DFC", doneFriendCompsStr );
 
@@ -254,9 +255,9 @@ public class SaveLoad : MonoBehaviour {
                     string date = strParts[ 0 ];
                     string value = strParts[ 1 ];
                     float parsedDistance = 0;
-                    // The value is parsed with the current culture, the same culture the float was
+                    // The value is parsed with the invariant culture, the same culture the float was
                     // formatted with when it was concatenated on save.
-                    bool parsed = float.TryParse( value, out parsedDistance );
+                    bool parsed = float.TryParse( value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedDistance );
                     if ( !parsed ) {
                         Debug.LogError( "SaveLoad::LoadV6 - could not parse float from " + value );
                     } else {
@@ -305,7 +306,7 @@ public class SaveLoad : MonoBehaviour {
                     string date = strParts[ 0 ];
                     string value = strParts[ 1 ];
                     float parsedBonus = 0;
-                    bool parsed = float.TryParse( value, out parsedBonus );
+                    bool parsed = float.TryParse( value, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedBonus );
                     if ( !parsed ) {
                         Debug.LogError( "SaveLoad::LoadV6 - could not parse float from bonus " + value );
                     } else {
@@ -339,7 +340,7 @@ public class SaveLoad : MonoBehaviour {
                     string playerId = strParts[ 0 ];
                     string parseMe = strParts[ 1 ];
                     float parsedFl;
-                    bool canParse = float.TryParse( parseMe, out parsedFl );
+                    bool canParse = float.TryParse( parseMe, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedFl );
                     if ( !canParse ) {
                         Debug.LogError("SaveLoad:LoadV6 - could not parse float from score string '" + parseMe + " of done competition entry '" + dcStr + "'" );
                     } else {
@@ -360,7 +361,7 @@ public class SaveLoad : MonoBehaviour {
                     string playerId = strParts[ 0 ];
                     string parseMe = strParts[ 1 ];
                     float parsedFl;
-                    bool canParse = float.TryParse( parseMe, out parsedFl );
+                    bool canParse = float.TryParse( parseMe, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedFl );
                     if ( !canParse ) {
                         Debug.LogError( "SaveLoad:LoadV6 - could not parse float from score string '" + parseMe + " of done friend competition entry '" + dfcStr + "'");
                     } else {

@@ -241,9 +241,9 @@ public class SelsarenScoresWriteRequest : SelsarenScoresRequest
             else
             {
                 if (scoreInfo.score != 0)
-                    scoreDict["s"] = scoreInfo.score.ToString();
+                    scoreDict["s"] = scoreInfo.score.ToString(CultureInfo.InvariantCulture);
                 if (scoreInfo.topScore != 0)
-                    scoreDict["ts"] = scoreInfo.topScore.ToString();
+                    scoreDict["ts"] = scoreInfo.topScore.ToString(CultureInfo.InvariantCulture);
                 if (scoreInfo.appData != null && scoreInfo.appData.Count > 0 && api.dataSerializer == SelsarenScoresApi.Serializer.MiniJSON)
                     scoreDict["d"] = Json.Serialize(scoreInfo.appData);
                 scoreDict["pt"] = string.Format("{0:s}", scoreInfo.performedAt);
@@ -306,9 +306,9 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
             if (singleFilter.limit != 0)
                 filterDict["limit"] = singleFilter.limit + "" ; 
             if (singleFilter.maxScore != null)
-                filterDict["maxs"] = singleFilter.maxScore + "";
+                filterDict["maxs"] = singleFilter.maxScore.Value.ToString(CultureInfo.InvariantCulture);
             if (singleFilter.minScore != null)
-                filterDict["mins"] = singleFilter.minScore + "";
+                filterDict["mins"] = singleFilter.minScore.Value.ToString(CultureInfo.InvariantCulture);
 
             filters.Add(filterDict);
         }
@@ -436,9 +436,10 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
      {
          List<object> curScores = (List<object>)scoresObject[scoreType];
          
-         int si = 0;
+         int si = -1;
          foreach (object o in curScores)
          {
+             si++;
              Dictionary<string, object> s = (Dictionary<string, object>)o;
 
              /// required keys
@@ -481,7 +482,7 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
 
              // parse float score
              float score;
-             ok = float.TryParse((string)scoreStr, out score);
+             ok = float.TryParse((string)scoreStr, NumberStyles.Float, CultureInfo.InvariantCulture, out score);
              if (!ok)
              {
                  Debug.LogError("SelsarenScoresFetchRequest::GetScores - could not parse float score from s '" + (string)scoreStr + "' in JSON object at index " + si + ". JSON Response: " + raw);
@@ -525,8 +526,6 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
              }
 
              scores.Add(scoreInfo);
-
-             si++;
          }
      }
 

@@ -4,7 +4,8 @@ using Xunit;
 
 public class CompetitionTests {
 
-	/// <summary>Another player's COMP row, packed by the game's own code from three real throws.</summary>
+	/// <summary>Another player's COMP row, packed by the game's own code from three real throws, the first
+	/// of them thrown after a single step, so with no recorded taps.</summary>
 	static (Row, List<float>) OpponentsRow() {
 		var game = new GameRun();
 		game.Throw();
@@ -12,7 +13,7 @@ public class CompetitionTests {
 		var packed = new List<Dictionary<string, object>>();
 		var distances = new List<float>();
 		for (int i = 0; i < 3; i++) {
-			distances.Add(game.Throw());
+			distances.Add(game.Throw(i == 0 ? 1 : 20));
 			packed.Add(game.Manager.PackCompetitionThrowRecord(new CompetitionThrowRecord(game.Manager.GetCurrentThrowRecord())));
 			game.Run("tap Continue;wait 3");
 		}
@@ -51,6 +52,25 @@ public class CompetitionTests {
 				Assert.InRange(opponents[i], distances[i] - 1.5f, distances[i] + 1.5f);
 			}
 			Assert.Contains("CompetitionFinishedWindow(Clone)/competitorNameText: Kim P", game.Texts);
+			game.Run("tap Continue;wait 3");
+			Assert.Equal(GameManager.CompetitionMode.None, game.Manager.currentCompetitionMode);
+			Row posted = server.Rows.Single(r => r.sct == "COMP" && r.pid == "100000000000004");
+			Assert.Contains("\"ct\":[{", posted.d);
+		}
+	}
+
+	[Fact]
+	public void ACompetitionAloneAfterAFailedSearchIsPlayedToTheEndAndPosted() {
+		using (var server = new ScoresServerRun()) {
+			GameRun game = ReadyToCompete(server);
+			game.Manager.competitionWindow.StartAlone();
+			game.Run("wait 3");
+			Assert.Equal(GameManager.CompetitionMode.Alone, game.Manager.currentCompetitionMode);
+			for (int turn = 0; turn < 3; turn++) {
+				game.Throw();
+				game.Run("tap Continue;wait 3");
+			}
+			Assert.Contains("CompetitionFinishedWindow(Clone)", game.Texts);
 			game.Run("tap Continue;wait 3");
 			Assert.Equal(GameManager.CompetitionMode.None, game.Manager.currentCompetitionMode);
 			Row posted = server.Rows.Single(r => r.sct == "COMP" && r.pid == "100000000000004");

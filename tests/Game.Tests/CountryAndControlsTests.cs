@@ -31,6 +31,14 @@ public class CountryAndControlsTests {
 	}
 
 	[Fact]
+	public void TheThrowButtonIsScaledToFifteenMillimetres() {
+		new GameRun();
+		Bounds bounds = GameObject.Find("ThrowButton").collider.bounds;
+		float widthPx = Camera.main.WorldToScreenPoint(bounds.max).x - Camera.main.WorldToScreenPoint(bounds.min).x;
+		Assert.Equal(15f, widthPx / Screen.dpi * 25.4f, 1);
+	}
+
+	[Fact]
 	public void AThrowButtonMovedInAdjustingStaysThereForTheNextThrows() {
 		var game = new GameRun();
 		game.Run("tap GameMenuButton;wait 1;tap AdjustControls;wait 1");

@@ -17,11 +17,12 @@ public class GameRun {
 	/// <summary>What the program printed (its log lines) since this run started.</summary>
 	public readonly StringWriter Log = new StringWriter();
 
-	public GameRun(int level = 0, string dataPath = null, string scoresUrl = "http://127.0.0.1:9/scores.php") {
+	/// <param name="culture">The device's culture by name; "" is the invariant culture.</param>
+	public GameRun(int level = 0, string dataPath = null, string scoresUrl = "http://127.0.0.1:9/scores.php", string culture = "") {
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "javelin-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_DATA", DataPath);
 		Environment.SetEnvironmentVariable("SCORES_URL", scoresUrl);
-		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		CultureInfo.CurrentCulture = new CultureInfo(culture);
 		Current = this;
 		Console.SetOut(Log);
 		Levels.Register();
@@ -29,8 +30,8 @@ public class GameRun {
 		Run("frames 2");
 	}
 
-	/// <summary>Starts the program again on the same data folder.</summary>
-	public GameRun Restart() { return new GameRun(0, DataPath); }
+	/// <summary>Starts the program again on the same data folder, in the same culture.</summary>
+	public GameRun Restart() { return new GameRun(0, DataPath, culture: CultureInfo.CurrentCulture.Name); }
 
 	public void Run(string commands) {
 		foreach (string line in commands.Split(';')) {

@@ -27,9 +27,9 @@ public sealed class ScoresServerRun : IDisposable {
 
 	public List<Row> Rows { get { return JsonSerializer.Deserialize<List<Row>>(File.ReadAllText(DataFile)); } }
 
-	public GameRun Game(string profile = null, string dataPath = null) {
+	public GameRun Game(string profile = null, string dataPath = null, string culture = "") {
 		Environment.SetEnvironmentVariable("FB_PROFILE", profile);
-		return new GameRun(0, dataPath, Url);
+		return new GameRun(0, dataPath, Url, culture);
 	}
 
 	public void Dispose() { server.Stop(); }

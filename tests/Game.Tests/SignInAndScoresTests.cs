@@ -1,13 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
 
 public class SignInAndScoresTests {
 
-	static GameRun ThrowAndLogin(ScoresServerRun server, string provider = "LoginFacebook", int taps = 20, string profile = null, string data = null) {
-		GameRun game = server.Game(profile, data);
+	static GameRun ThrowAndLogin(ScoresServerRun server, string provider = "LoginFacebook", int taps = 20, string profile = null, string data = null, string culture = "") {
+		GameRun game = server.Game(profile, data, culture);
 		game.Throw(taps);
 		game.Run("tap Login;wait 1;tap " + provider + ";wait 3");
 		return game;
@@ -20,16 +21,18 @@ public class SignInAndScoresTests {
 		return path;
 	}
 
-	[Fact]
-	public void SigningInWithFacebookTakesTheProfileAndPostsTheThrow() {
+	[Theory]
+	[InlineData("")]
+	[InlineData("de-DE")]
+	public void SigningInWithFacebookTakesTheProfileAndPostsTheThrow(string culture) {
 		using (var server = new ScoresServerRun()) {
-			GameRun game = ThrowAndLogin(server);
+			GameRun game = ThrowAndLogin(server, culture: culture);
 			Assert.Equal("Morgan Lake", game.Manager.PlayerName);
 			Assert.Equal("100000000000004", game.Manager.PlayerId);
 			Assert.Equal("FI", game.Manager.PlayerCountryCode);
 			Row posted = server.Rows.Single(r => r.top && r.sct.StartsWith("WDT_"));
 			Assert.Equal("100000000000004", posted.pid);
-			Assert.Equal(Score.Instance.score, (float)posted.Score, 3);
+			Assert.Equal(Score.Instance.score.ToString(CultureInfo.InvariantCulture), posted.s);
 		}
 	}
 
@@ -90,8 +93,10 @@ public class SignInAndScoresTests {
 		}
 	}
 
-	[Fact]
-	public void YesterdaysThrowsMakeALeagueThatTheTrophiesWindowLists() {
+	[Theory]
+	[InlineData("")]
+	[InlineData("de-DE")]
+	public void YesterdaysThrowsMakeALeagueThatTheTrophiesWindowLists(string culture) {
 		DateTime day = new GameRun().Manager.GetRankingTopDate(0);
 		string pb = "PB_" + day.Year + "d" + day.DayOfYear;
 		var rows = new List<Row> {
@@ -100,13 +105,14 @@ public class SignInAndScoresTests {
 			new Row { gid = "javelin2", sct = pb, pid = "300", s = "60", d = "{\"pn\":\"Lee W\",\"cc\":\"NO\"}" },
 		};
 		using (var server = new ScoresServerRun(rows)) {
-			GameRun game = ThrowAndLogin(server);
+			GameRun game = ThrowAndLogin(server, culture: culture);
 			game.Run("tap Continue;wait 3");
 			Assert.Equal(1, game.Manager.GetPlayersRankingLeague());
 			game.Run("tap TrophyButton;wait 2");
 			string texts = game.Texts;
 			int kim = texts.IndexOf("nameText: Kim P"), morgan = texts.IndexOf("nameTextFriend: Morgan L"), lee = texts.IndexOf("nameText: Lee W");
 			Assert.True(kim >= 0 && kim < morgan && morgan < lee, texts);
+			Assert.Contains("scoreText: " + 80.25f.ToString("0.00"), texts);
 		}
 	}
 }

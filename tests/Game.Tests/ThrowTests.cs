@@ -38,12 +38,15 @@ public class ThrowTests {
 		Assert.Equal(0f, game.Manager.AlltimeBestResult);
 	}
 
-	[Fact]
-	public void TheBestIsSavedAndLoadedOnTheNextStart() {
-		var game = new GameRun();
+	[Theory]
+	[InlineData("")]
+	[InlineData("de-DE")]
+	public void TheBestIsSavedAndLoadedOnTheNextStart(string culture) {
+		var game = new GameRun(culture: culture);
 		float distance = game.Throw();
 		game = game.Restart();
 		Assert.Equal(distance, game.Manager.AlltimeBestResult);
+		Assert.Equal(distance, game.Manager.superSkillDistances[game.Manager.FormatAsDate(System.DateTime.Now)]);
 		Assert.Contains("SuperSkillText: Super Skill: " + Mathf.RoundToInt(2 * distance), game.Texts);
 	}
 }
