@@ -23,6 +23,7 @@ public class CoachController : Singleton<CoachController>
 	public ScaleTextsToFit textRescaler;
 
     private float levelStartTime;
+    private bool isFadingOut;
 
 	private enum Feeling {
 		Happy,
@@ -370,10 +371,10 @@ public class CoachController : Singleton<CoachController>
         }
         else
         {
-            // Runs every frame while the message is active outside line-up, so several fade
-            // coroutines can start before the first one deactivates it.
-            if (ourMessage.gameObject.activeInHierarchy)
+            // One fade at a time: the message stays active while it fades out.
+            if (ourMessage.gameObject.activeInHierarchy && !isFadingOut)
             {
+                isFadingOut = true;
                 // Fade out
                 float delay = 0.5f;
                 // Longer delay for competition
@@ -412,6 +413,10 @@ public class CoachController : Singleton<CoachController>
 		yield return true;
 		ourMessage.text = string.Empty;
 		ourMessage.gameObject.SetActive(false);
+		// The colours come back for the next message.
+		ourMessage.color = og;
+		ourMessage.color2 = og2;
+		isFadingOut = false;
 
 		yield break;
 	}

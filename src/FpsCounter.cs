@@ -21,9 +21,9 @@ public class FpsCounter : MonoBehaviour
     void Update()
     {
         timeleft -= Time.deltaTime;
-        // Scaling by timeScale gives the rate in game time; while paused at timeScale 0 the
-        // reading drops to zero.
-        accum += Time.timeScale / Time.deltaTime;
+        // Scaling by timeScale gives the rate in game time; a paused frame (timeScale 0, so no
+        // delta time) adds nothing.
+        accum += Time.deltaTime > 0f ? Time.timeScale / Time.deltaTime : 0f;
         ++frames;
 
         // Interval ended - store the average and start new interval

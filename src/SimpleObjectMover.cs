@@ -139,10 +139,9 @@ public class SimpleObjectMover : MonoBehaviour {
             // which makes SmoothDamp close in faster.
             float tTime = targetHoverTime - (Time.time - targetHoverStartTime);
 
-            // The SmoothDamp result is used as a fraction of diff, not a distance, because it is
-            // multiplied by the full vector.
+            // The SmoothDamp result is the distance to move this step, taken along diff.
             float moveAmountf = Mathf.SmoothDamp(0, diffL, ref currentTargetingSpeed, tTime);
-            Vector2 moveAmount = moveAmountf * diff;
+            Vector2 moveAmount = moveAmountf * diff.normalized;
 
             // Guards against division by zero when the time step is zero, for example when paused.
             if (Time.deltaTime > 0)
@@ -166,13 +165,13 @@ public class SimpleObjectMover : MonoBehaviour {
 
         if (hoverAnimationLengthX != 0f || hoverAnimationLengthY != 0f){
             // The phase runs 0..1 and loops every length seconds, counted from enable time plus a
-            // random offset.
-            hoverAnimationPhaseX = nfmod(Time.time + hoverAnimationRandomStartPhaseX - enableTime, hoverAnimationLengthX) / hoverAnimationLengthX;
+            // random offset; an axis with no length stays at phase 0.
+            hoverAnimationPhaseX = hoverAnimationLengthX == 0f ? 0f : nfmod(Time.time + hoverAnimationRandomStartPhaseX - enableTime, hoverAnimationLengthX) / hoverAnimationLengthX;
 
             if (syncHoverAnimPhases){
                 hoverAnimationPhaseY = hoverAnimationPhaseX;
             } else {
-                hoverAnimationPhaseY = nfmod(Time.time + hoverAnimationRandomStartPhaseY - enableTime, hoverAnimationLengthY) / hoverAnimationLengthY;
+                hoverAnimationPhaseY = hoverAnimationLengthY == 0f ? 0f : nfmod(Time.time + hoverAnimationRandomStartPhaseY - enableTime, hoverAnimationLengthY) / hoverAnimationLengthY;
             }
 
         	x += currentlyUsedHoverVector.x * hoverXPositionOverTime.Evaluate(hoverAnimationPhaseX);

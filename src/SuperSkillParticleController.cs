@@ -19,6 +19,8 @@ public class SuperSkillParticleController : MonoBehaviour
 						yield return true;
 
 				player = GameManager.Instance.player.gameObject;
+				// Update turns the component off while the player is missing; it steers again now.
+				enabled = true;
 		}
 
 		void Update ()
@@ -28,7 +30,9 @@ public class SuperSkillParticleController : MonoBehaviour
 						return;
 				}
 
-				// The buffer holds 100 particles, so any beyond that are not steered.
+				// The buffer starts at 100 particles and grows to hold every live one.
+				if (particles.Length < particleSystem.particleCount)
+						particles = new ParticleSystem.Particle[particleSystem.particleCount];
 				particleSystem.GetParticles (particles);
 
 				for (int i = 0; i < particleSystem.particleCount; i++) {

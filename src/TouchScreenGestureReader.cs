@@ -119,9 +119,9 @@ public class TouchScreenGestureReader : MonoBehaviour {
 					HandleTouchEnded(myTouch);
 
 					break;
-				// Canceled touches stay in activeGestures until CleanupGestures drops them after
-				// inactiveGestureKeepTime. HandleTouchCanceled is never called from here.
+				// A canceled touch is dropped at once, so the finger id can begin a new gesture.
 				case TouchPhase.Canceled:
+					HandleTouchCanceled(myTouch);
 					break;
 			}
 		}
@@ -140,7 +140,7 @@ public class TouchScreenGestureReader : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Drops gestures whose last stored touch is older than inactiveGestureKeepTime. This covers
+	/// Drops gestures whose finger has reported nothing for inactiveGestureKeepTime. This covers
 	/// fingers that never deliver Ended.
 	/// </summary>
 	void CleanupGestures() {
@@ -181,6 +181,7 @@ public class TouchScreenGestureReader : MonoBehaviour {
 		}
 
 		GestureInfo gestureInfo = activeGestures[touch.fingerId];
+		HandleStationary(touch);
 		// Once a gesture passes the tap limit, either in one frame's delta or measured from the
 		// last stored touch, it stays a move. Small moves before that are not stored, so LastTouch
 		// stays at the press point until the threshold is crossed.
@@ -198,7 +199,13 @@ public class TouchScreenGestureReader : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// A finger that is still down keeps its gesture: the last stored touch takes this report's time.
+	/// </summary>
 	void HandleStationary(MyTouch touch) {
+		if (activeGestures.ContainsKey(touch.fingerId)) {
+			activeGestures[touch.fingerId].LastTouch.realtime = touch.realtime;
+		}
 	}
 
 	void HandleTouchEnded(MyTouch touch) {

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -28,6 +30,34 @@ public class CountryAndControlsTests {
 		Assert.Equal("US", game.Manager.PlayerCountryCode);
 		Touch(game, ScreenPoint("CountryEntry-AD"), 25f);
 		Assert.Equal("AD", game.Manager.PlayerCountryCode);
+	}
+
+	static Touch Finger(TouchPhase phase, Vector3 at) { return new Touch(0, phase, at, Vector2.zero); }
+
+	[Fact]
+	public void ACanceledTouchLeavesTheNextTapOnTheSameFingerWhole() {
+		var game = new GameRun();
+		game.Run("tap CountryButton;wait 2");
+		Vector3 entry = ScreenPoint("CountryEntry-AD");
+		Input.QueueTouches(new[] { new[] { Finger(TouchPhase.Began, entry + Vector3.up * 100) }, new[] { Finger(TouchPhase.Canceled, entry + Vector3.up * 100) } });
+		game.Run("frames 2");
+		Touch(game, entry, 1f);
+		Assert.Equal("AD", game.Manager.PlayerCountryCode);
+	}
+
+	[Fact]
+	public void AButtonHeldStillInAdjustingCanStillBeDragged() {
+		var game = new GameRun();
+		game.Run("tap GameMenuButton;wait 1;tap AdjustControls;wait 1");
+		Vector3 from = ScreenPoint("ThrowButton");
+		var frames = new List<Touch[]> { new[] { Finger(TouchPhase.Began, from) } };
+		frames.AddRange(Enumerable.Repeat(new[] { Finger(TouchPhase.Stationary, from) }, 240));
+		Vector3 to = from - new Vector3(100, 0, 0);
+		frames.Add(new[] { new Touch(0, TouchPhase.Moved, to, to - from) });
+		frames.Add(new[] { Finger(TouchPhase.Ended, to) });
+		Input.QueueTouches(frames);
+		game.Run("frames " + frames.Count);
+		Assert.Equal(from.x - 100, ScreenPoint("ThrowButton").x, 1);
 	}
 
 	[Fact]
