@@ -239,8 +239,13 @@ public class CompetitionWindowController : WindowController
         {
             yield return new WaitForSeconds(0.2f);
         }
+        // A window closed while the fetch still runs shows nothing; opening it again waits anew.
+        if (this.gm.IsFetchingCompetitor())
+        {
+            yield break;
+        }
         // The found routine also runs when the loop ended because the mode changed, as long as the
-        // fetch did not fail.
+        // fetch ended and did not fail.
         if (!this.gm.FetchingCompetitorFailed())
         {
             StartCoroutine(this.CompetitorFoundRoutine());

@@ -234,8 +234,11 @@ public class GoodiesWindowController : WindowController
         {
             return true;
         }
-        // Fast thrower, super javelin crossing aside, is not checked here, and vitamins are never
-        // reported, so crossing the fast thrower limit alone returns false.
+        if (Mathf.RoundToInt(newSuperSkill) >= this.fastThrowerActivationLimit && Mathf.RoundToInt(oldSuperSkill) < this.fastThrowerActivationLimit && instance.currentThrowerType != GameManager.ThrowerType.FastThrower)
+        {
+            return true;
+        }
+        // Vitamins are never reported.
         return Mathf.RoundToInt(newSuperSkill) >= this.zenActivationLimit && Mathf.RoundToInt(oldSuperSkill) < this.zenActivationLimit && !instance.isZenGoodieEnabled;
     }
 
@@ -306,14 +309,14 @@ public class GoodiesWindowController : WindowController
 
     private void ShowVitaminsMenu()
     {
+        this.cameFromCompetitionWindow = false;
         this.StartCoroutine(this.ShowGoodiesMenuRoutine(GoodiesWindowController.GoodieWindowMode.Vitamins));
         GA.API.Design.NewEvent("Goodies:ShowVitaminsMenu", (float)Singleton<GameManager>.Instance.gameStartCount);
     }
 
     /// <summary>
     /// Setting this flag makes the back action on the vitamins page go back to the competition
-    /// window instead of the mental goodies page. The flag is only ever set, never cleared, in this
-    /// class.
+    /// window instead of the mental goodies page. Opening the page from the goodies menu clears it.
     /// </summary>
     public void ShowVitaminsMenuViaCompetitionWindow()
     {

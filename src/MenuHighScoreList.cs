@@ -22,6 +22,8 @@ public class MenuHighScoreList : MonoBehaviour
 
 	public void SetEntries(HighScoreList list, HighScoreList olderList = null)
 	{
+		// A list still being built stops; the new one clears its rows.
+		StopAllCoroutines();
 		StartCoroutine(SetEntriesRoutine(list, olderList));
 	}
 

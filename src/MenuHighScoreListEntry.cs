@@ -74,9 +74,9 @@ public class MenuHighScoreListEntry : MonoBehaviour
 		{
 			text += extra;
 		}
-		// Names the tk2d font cannot draw fall back to the system font mesh; the check uses the
-		// full name, not the trimmed text.
-		if (tk2dTextMesh.HasUnsupportedCharacters(name))
+		// Texts the tk2d font cannot draw fall back to the system font mesh; the check uses the
+		// shown text.
+		if (tk2dTextMesh.HasUnsupportedCharacters(text))
 		{
 			textMesh.gameObject.SetActive(true);
 			textMesh.text = text;

@@ -208,7 +208,8 @@ public class ResultWindowController : WindowController
 			friendTopText.gameObject.SetActive(false);
 			loginTextButton.SetActive(true);
 			string loginText = STools.GetTextValue("Result_Login for Friend Scores");
-			// The handler is added on every call that reaches here and is never removed.
+			// Removed first, so a window set again keeps one handler.
+			this.loginText.onScaleCallback -= OnLoginTextScaled;
 			this.loginText.onScaleCallback += OnLoginTextScaled;
 			this.loginText.text = loginText;
 			this.loginLinkText.text = TrimLoginText(loginText);

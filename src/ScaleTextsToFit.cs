@@ -55,8 +55,8 @@ public class ScaleTextsToFit : MonoBehaviour {
 
 		
 		// One-shot mode measures once and then stops Update, so later text changes are not
-		// followed.
-		if (!contiuousScaling) {
+		// followed. With no texts there is nothing to measure.
+		if (!contiuousScaling && texts != null) {
 			RemeasureAndAdjust();
 			enabled = false;
 		}
@@ -135,12 +135,11 @@ public class ScaleTextsToFit : MonoBehaviour {
 				if (newDirtyTexts == null) { newDirtyTexts = new List<int>(); }
 				newDirtyTexts.Add(i);
 			}
+		}
 		
-			// This check sits inside the loop, so a new dirty index can start one coroutine here
-			// and be included again in a later coroutine within the same pass.
-			if (newDirtyTexts != null) {
-				StartCoroutine(MeasureAndAdjust(newDirtyTexts));
-			}
+		// One coroutine measures every text that changed in this pass.
+		if (newDirtyTexts != null) {
+			StartCoroutine(MeasureAndAdjust(newDirtyTexts));
 		}
 	}
 	

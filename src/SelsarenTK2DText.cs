@@ -49,14 +49,14 @@ public class SelsarenTK2DText : tk2dTextMesh
 			SelsarenInit();
 		}
 
-		if (fitToWidth != 0 && fitToHeight != 0)
+		if (fitToWidth > 0 && fitToHeight > 0)
 		{
-			Debug.LogError("SelsarenTK2DText::ApplyFitLimits - both fitToWidth and fitToHeight are non-zero. Fitting functionality disabled.");
+			Debug.LogError("SelsarenTK2DText::ApplyFitLimits - both fitToWidth and fitToHeight are positive. Fitting functionality disabled.");
 			RemoveTextChangedHandler(TextChangedHandler);
 			return;
 		}
 
-		if (fitToWidth == 0 && fitToHeight == 0)
+		if (fitToWidth <= 0 && fitToHeight <= 0)
 		{
 			RemoveTextChangedHandler(TextChangedHandler);
 			return;
@@ -79,6 +79,7 @@ public class SelsarenTK2DText : tk2dTextMesh
 			return;
 		}
 
+		Vector3 shownScale = scale;
 		scale = originalScale;
 
 		Bounds textMeshBounds = GetEstimatedMeshBoundsForString(text);
@@ -94,6 +95,11 @@ public class SelsarenTK2DText : tk2dTextMesh
 		if (fitToHeight > 0)
 		{
 			Scale(height, targetHeight, 0);
+		}
+		// Scale reports a shrink; a return to the original scale is reported here.
+		if (scale == originalScale && shownScale != originalScale && onScaleCallback != null)
+		{
+			onScaleCallback();
 		}
 	}
 

@@ -81,6 +81,8 @@ public class Share : Singleton<Share> {
 			}
 
 			scr.SetPixels(targetx, targety, targetWidth, targetHeight, pix0);
+			if(watermark2 != watermark)
+				DestroyObject(watermark2);
 		}
 
 		//storing result image

@@ -49,6 +49,21 @@ public class SignInAndScoresTests {
 	}
 
 	[Fact]
+	public void AListSwitchedWhileALongOneIsBuiltShowsOnlyItsOwnRows() {
+		string country = "CDT_FI_" + DateTime.Now.Year + "d" + DateTime.Now.DayOfYear;
+		var rows = Enumerable.Range(0, 40).Select(i => new Row { gid = "javelin2", top = true, sct = country, pid = "" + (200 + i), s = "" + (100 + i), d = "{\"pn\":\"P" + i + "\",\"cc\":\"FI\"}" }).ToList();
+		using (var server = new ScoresServerRun(rows)) {
+			GameRun game = ThrowAndLogin(server);
+			game.Run("tap ShowLeaderBoards;wait 2;tap ToggleHighscoreList;wait 0.4");
+			Assert.Contains("headerText: Daily Country Top", game.Texts);
+			game.Run("tap ToggleHighscoreList;wait 2");
+			Assert.Contains("headerText: Friends Top", game.Texts);
+			int shownRows = game.Texts.Split('\n').Count(line => line.Contains("highScoreList/entryPrefab(Clone)/score"));
+			Assert.Equal(game.Manager.FriendAlltimeTop.Count, shownRows);
+		}
+	}
+
+	[Fact]
 	public void FriendsSeeEachOthersThrowsInOrder() {
 		using (var server = new ScoresServerRun()) {
 			GameRun morgan = ThrowAndLogin(server, taps: 14);
