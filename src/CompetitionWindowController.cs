@@ -310,14 +310,14 @@ public class CompetitionWindowController : WindowController
         playerCountryFlag.sprite = Singleton<GameManager>.Instance.GetCountryFlagSprite(gm.PlayerCountryCode);
 
         // The rival's gear comes from the entry's app data as boxed values: the types are stored
-        // as long and "ss" as double, so any other boxed type fails at these casts.
+        // as long and "ss" as a number, whole (long) or not (double).
         GameManager.ThrowerType competitorThrowerType = (GameManager.ThrowerType)((long)this.gm.targetCompetitionEntry.GetAppdataObject("tt"));
         GameManager.JavelinType competitorJavelinType = (GameManager.JavelinType)((long)this.gm.targetCompetitionEntry.GetAppdataObject("jt"));
         GameManager.ShoeType competitorShoeType = (GameManager.ShoeType)((long)this.gm.targetCompetitionEntry.GetAppdataObject("st"));
         bool competitorRageEnabled = false;
         bool competitorZenEnabled = false;
         string competitorCountryCode = this.gm.targetCompetitionEntry.GetAppdataString("cc");
-        float competitorSuperSkill = (float)((double)this.gm.targetCompetitionEntry.GetAppdataObject("ss"));
+        float competitorSuperSkill = System.Convert.ToSingle(this.gm.targetCompetitionEntry.GetAppdataObject("ss"));
         // Rage and zen are marked only by whether the key is present; their values are never read.
         if (this.gm.targetCompetitionEntry.appData.ContainsKey("r"))
         {

@@ -630,7 +630,7 @@ public partial class GameManager : Singleton<GameManager> {
 				player.superSkillBonuses[i] = 0;
 			}
 			
-			player.superSkillDistances[0] = (float)(double)targetCompetitionEntry.GetAppdataObject("ss");
+			player.superSkillDistances[0] = System.Convert.ToSingle(targetCompetitionEntry.GetAppdataObject("ss"));
 			player.ssduts[0] = Time.time;
 			player.ssds[0] = PlayerControl.Calc(player.superSkillDistances[0], player.ssduts[0]);
 		}else {

@@ -788,8 +788,9 @@ public partial class GameManager : Singleton<GameManager>
 		CompetitionList.RemoveEntries(targetCompetitionEntry.playerId);
 
 		isFetchingCompetitor = false;
-   		// Throws that could not be read leave the search failed.
+   		// Throws that could not be read leave the search failed, with no competitor held.
    		fetchingCompetitorFailed = opponentsCompetitionThrows == null;
+   		if (fetchingCompetitorFailed) targetCompetitionEntry = null;
    	}
 	
    }

@@ -17,7 +17,8 @@ public class CompetitionTests {
 			packed.Add(game.Manager.PackCompetitionThrowRecord(new CompetitionThrowRecord(game.Manager.GetCurrentThrowRecord())));
 			game.Run("tap Continue;wait 3");
 		}
-		var appData = new Dictionary<string, object> { { "pn", "Kim P" }, { "cc", "SE" }, { "ss", game.Manager.player.superSkill }, { "tt", 1 }, { "st", 0 }, { "jt", 0 }, { "ct", packed } };
+		// A whole super skill comes back from the JSON as a whole number.
+		var appData = new Dictionary<string, object> { { "pn", "Kim P" }, { "cc", "SE" }, { "ss", (float)System.Math.Round(game.Manager.player.superSkill) }, { "tt", 1 }, { "st", 0 }, { "jt", 0 }, { "ct", packed } };
 		var row = new Row { gid = "javelin2", sct = "COMP", pid = "200", s = distances.Max().ToString(), d = MiniJSON.Json.Serialize(appData), saved = 1 };
 		return (row, distances);
 	}
@@ -102,6 +103,7 @@ public class CompetitionTests {
 			gm.CompetitionList.Add("800", "Far", 88f, data);
 			gm.FetchCompetitor();
 			Assert.True(gm.FetchingCompetitorFailed());
+			Assert.Null(gm.targetCompetitionEntry);
 		}
 	}
 
