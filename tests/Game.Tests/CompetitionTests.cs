@@ -30,6 +30,14 @@ public class CompetitionTests {
 		return game;
 	}
 
+	/// <summary>Continue on the finished window ends the competition and posts the player's throws.</summary>
+	static void ClosesAndPosts(GameRun game, ScoresServerRun server) {
+		game.Run("tap Continue;wait 3");
+		Assert.Equal(GameManager.CompetitionMode.None, game.Manager.currentCompetitionMode);
+		Row posted = server.Rows.Single(r => r.sct == "COMP" && r.pid == "100000000000004");
+		Assert.Contains("\"ct\":[{", posted.d);
+	}
+
 	[Fact]
 	public void ACompetitionAgainstARecordedOpponentIsPlayedToTheEndAndPosted() {
 		var (row, distances) = OpponentsRow();
@@ -53,10 +61,7 @@ public class CompetitionTests {
 				Assert.InRange(opponents[i], distances[i] - 1.5f, distances[i] + 1.5f);
 			}
 			Assert.Contains("CompetitionFinishedWindow(Clone)/competitorNameText: Kim P", game.Texts);
-			game.Run("tap Continue;wait 3");
-			Assert.Equal(GameManager.CompetitionMode.None, game.Manager.currentCompetitionMode);
-			Row posted = server.Rows.Single(r => r.sct == "COMP" && r.pid == "100000000000004");
-			Assert.Contains("\"ct\":[{", posted.d);
+			ClosesAndPosts(game, server);
 		}
 	}
 
@@ -72,10 +77,7 @@ public class CompetitionTests {
 				game.Run("tap Continue;wait 3");
 			}
 			Assert.Contains("CompetitionFinishedWindow(Clone)", game.Texts);
-			game.Run("tap Continue;wait 3");
-			Assert.Equal(GameManager.CompetitionMode.None, game.Manager.currentCompetitionMode);
-			Row posted = server.Rows.Single(r => r.sct == "COMP" && r.pid == "100000000000004");
-			Assert.Contains("\"ct\":[{", posted.d);
+			ClosesAndPosts(game, server);
 		}
 	}
 
