@@ -375,7 +375,7 @@ public partial class GameManager : Singleton<GameManager>
 			{
 				Score.Instance.SetText(targetCompetitionEntry.playerName);
 			}
-   			DeactivateControlbuttons();
+   			DeactivateControlButtons();
    			SetPlayer();
    			currentlyShownSuperSkillValue = player.superSkill;
    			UpdateSuperSkillText();

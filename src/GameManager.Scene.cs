@@ -239,12 +239,12 @@ public partial class GameManager : Singleton<GameManager> {
 			
 		}else {
 			competitionButtonEnableCount++;
-			GameObject comptetitionButtonVisualizion = competitionButton.transform.Find("ButtonVisualization").gameObject;
+			GameObject competitionButtonVisualization = competitionButton.transform.Find("ButtonVisualization").gameObject;
 			if(competitionButtonEnableCount > 3) {
-				SimpleObjectMover oscillator = comptetitionButtonVisualizion.GetComponent<SimpleObjectMover>();
+				SimpleObjectMover oscillator = competitionButtonVisualization.GetComponent<SimpleObjectMover>();
 				oscillator.enabled = false;
 				
-				tk2dUITweenItem pressScaler = comptetitionButtonVisualizion.GetComponent<tk2dUITweenItem>();
+				tk2dUITweenItem pressScaler = competitionButtonVisualization.GetComponent<tk2dUITweenItem>();
 				
 				if(pressScaler != null) {
 					pressScaler.enabled = true;
@@ -507,7 +507,7 @@ public partial class GameManager : Singleton<GameManager> {
 		ActivateCountryButton();
 		
 		if(currentCompetitionMode == CompetitionMode.VSOne && IsCompetitorsTurn()) {
-			DeactivateControlbuttons();
+			DeactivateControlButtons();
 		}
 		
 		// The attention animation on the help button stops after the first two throws of the first
@@ -577,7 +577,7 @@ public partial class GameManager : Singleton<GameManager> {
 	/// Both foot buttons get the same inactive right-foot sprite. The left button is mirrored by
 	/// its scale, so it shows as a left foot. The colliders are disabled so that taps are ignored.
 	/// </summary>
-	private void DeactivateControlbuttons() {
+	private void DeactivateControlButtons() {
 		rightStepButtonSprite.spriteId = rightStepButtonSprite.GetSpriteIdByName("button-rfoot-inactive-hires");
 		leftStepButtonSprite.spriteId = leftStepButtonSprite.GetSpriteIdByName("button-rfoot-inactive-hires");
 		throwButtonSprite.spriteId = throwButtonSprite.GetSpriteIdByName("button-throw-inactive-hires");

@@ -55,17 +55,17 @@ public partial class GameManager : Singleton<GameManager>
     /// true, and the result then rests on the status alone.
     /// </summary>
     public bool IsPlayerLoggedIn(bool checkSomeStatus = true) { 
-        bool soialProviderConnected = true; 
+        bool socialProviderConnected = true; 
         if (socialProvider == SocialProvider.Facebook) {
-            soialProviderConnected = FB.IsLoggedIn;
+            socialProviderConnected = FB.IsLoggedIn;
         }
         else if (socialProvider == SocialProvider.GooglePlayGames || socialProvider == SocialProvider.GameCenter) {
-            soialProviderConnected = Social.localUser.authenticated;
+            socialProviderConnected = Social.localUser.authenticated;
         }
         if (!checkSomeStatus) {
-            return soialProviderConnected;
+            return socialProviderConnected;
         }
-        if (soialProviderConnected) {
+        if (socialProviderConnected) {
             if (currentSOMEStatus == SOMEStatus.connected || currentSOMEStatus == SOMEStatus.sendingUpdatedInfo || currentSOMEStatus == SOMEStatus.fetchingUpdatedInfo) {
                 return true;
             }
@@ -92,7 +92,7 @@ public partial class GameManager : Singleton<GameManager>
         }
         return name;
     }
-    public void Loginfb() {
+    public void LoginFacebook() {
         socialProvider = SocialProvider.Facebook;
         // Repeated taps within 10 s of the last init callback are ignored while a login may still
         // be running. A failed login (connectFailed) may retry at once.
@@ -137,7 +137,7 @@ public partial class GameManager : Singleton<GameManager>
             return false;
         }
         else if (socialProvider == SocialProvider.Facebook) {
-            Instance.Loginfb();
+            Instance.LoginFacebook();
         }
         else if (socialProvider == SocialProvider.GameCenter || socialProvider == SocialProvider.GooglePlayGames) {
             Instance.LoginUnitySocial();
@@ -211,9 +211,9 @@ public partial class GameManager : Singleton<GameManager>
         Time.timeScale = newTimeScale;
     }
     /// <summary>
-    /// Same 10-second guard as Loginfb, but with the timestamp freshly reset to -10 by Loginfb so a
-    /// user-started login passes. A second init callback arriving within 10 s of the first is
-    /// dropped unless the earlier attempt ended in connectFailed.
+    /// Same 10-second guard as LoginFacebook, but with the timestamp freshly reset to -10 by
+    /// LoginFacebook so a user-started login passes. A second init callback arriving within 10 s of
+    /// the first is dropped unless the earlier attempt ended in connectFailed.
     /// </summary>
     private void OnFacebookInitComplete() {
         if (Time.realtimeSinceStartup - onFacebookInitCompleteLastExecuteTime < 10.0f && currentSOMEStatus != SOMEStatus.connectFailed) { 

@@ -620,7 +620,7 @@ public partial class GameManager : Singleton<GameManager> {
 	
 	public void LoginSocial () {
 		if (socialProvider == SocialProvider.Facebook) {
-			Loginfb();
+			LoginFacebook();
 		} else if (socialProvider == SocialProvider.GooglePlayGames) {
 			LoginGooglePlayGames();
 		} else if (socialProvider == SocialProvider.GameCenter) {

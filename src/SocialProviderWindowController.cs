@@ -60,7 +60,7 @@ public class SocialProviderWindowController : WindowController {
 	}
 
 	void LoginFacebook(){
-        GameManager.Instance.Loginfb();
+        GameManager.Instance.LoginFacebook();
 		ContinueAfterLogin();
 	}
 

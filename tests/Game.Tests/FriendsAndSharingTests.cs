@@ -15,7 +15,7 @@ public class FriendsAndSharingTests {
 			Assert.Equal(new[] { "100000000000002" }, game.Manager.pendingInvites.Keys);
 			File.WriteAllText(profile, File.ReadAllText(profile).Replace("\"name\": \"Sam Hill\"", "\"name\": \"Sam Hill\", \"installed\": true"));
 			game.Run("wait 11");
-			game.Manager.Loginfb();
+			game.Manager.LoginFacebook();
 			game.Run("wait 2");
 			Assert.Contains("100000000000002", game.Manager.joinedInvitedFriends);
 		}
