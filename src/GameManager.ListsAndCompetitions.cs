@@ -78,20 +78,12 @@ public partial class GameManager : Singleton<GameManager>
 	
 	public int GetWeekNumber(DateTime time)
 	{
-	    CultureInfo ciCurr = CultureInfo.InvariantCulture;
-	
-	    int weekNum = ciCurr.Calendar.GetWeekOfYear(time, CalendarWeekRule.FirstDay, DayOfWeek.Monday);
-	
-	    return weekNum;
+	    return CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(time, CalendarWeekRule.FirstDay, DayOfWeek.Monday);
 	}
 	
 	public int GetDayOfYear(DateTime time)
 	{
-		CultureInfo ciCurr = CultureInfo.InvariantCulture;
-	
-	    int dayOfYear = ciCurr.Calendar.GetDayOfYear(time);
-		
-		return dayOfYear;
+		return CultureInfo.InvariantCulture.Calendar.GetDayOfYear(time);
 	}
 	
 	public HighScoreList WorldDailyTop
@@ -175,15 +167,13 @@ public partial class GameManager : Singleton<GameManager>
 			// not yet time to fetch today's ranking top, so fetch yesterday's instead
 			daysDiff = -2 - daysInHistory;
 		}
-		DateTime queryTime = DateTime.Now.AddDays(daysDiff);
-		return queryTime;
+		return DateTime.Now.AddDays(daysDiff);
 	}
 	
 	public string GetRankingTopNameWithoutLeague(int daysInHistory = 0)
 	{
 		DateTime queryTime = GetRankingTopDate(daysInHistory);
-		string queryName = "RANK_" + queryTime.Year + "d" + GetDayOfYear(queryTime);
-		return queryName;
+		return "RANK_" + queryTime.Year + "d" + GetDayOfYear(queryTime);
 	}
 	
 	/** Returns the ranking top list name or null if the target should not exist (e.g. league zero) */
@@ -195,8 +185,7 @@ public partial class GameManager : Singleton<GameManager>
 		}
 		
 		DateTime queryTime = GetRankingTopDate(daysInHistory);
-		string queryName = "RANK_" + queryTime.Year + "d" + GetDayOfYear(queryTime) + "_" + playersRankingLeague;
-		return queryName;
+		return "RANK_" + queryTime.Year + "d" + GetDayOfYear(queryTime) + "_" + playersRankingLeague;
 	}
 	
 	public HighScoreList PlayersRankingTop
@@ -314,7 +303,7 @@ public partial class GameManager : Singleton<GameManager>
    	{
    		string pageId = "JAVELIN_FACEBOOK_PAGE_ID";
         string pageUrlName = "javelinmasters";
-   		GA.API.Design.NewEvent("OpenFacebook:Javelin", (float) gameStartCount);
+   		GA.API.Design.NewEvent("OpenFacebook:Javelin", gameStartCount);
    		Singleton<Share>.Instance.LaunchFacebook(pageUrlName, pageId);
    	}
    	
@@ -322,7 +311,7 @@ public partial class GameManager : Singleton<GameManager>
    	{
    		string pageId = "COMPANY_FACEBOOK_PAGE_ID";
    		string pageUrlName = "Valrerex";
-   		GA.API.Design.NewEvent("OpenFacebook:Valrerex", (float) gameStartCount);
+   		GA.API.Design.NewEvent("OpenFacebook:Valrerex", gameStartCount);
    		Singleton<Share>.Instance.LaunchFacebook(pageUrlName, pageId);
    	}
    	
@@ -387,7 +376,7 @@ public partial class GameManager : Singleton<GameManager>
    		
    		Score.Instance.SetRedColor();
    		
-   		GA.API.Design.NewEvent("Competition:Init", (float) CSM);
+   		GA.API.Design.NewEvent("Competition:Init", CSM);
    	}
    	
    	public void AddDoneCompetition(string competitorId, float score, bool friendCompetition)
@@ -482,11 +471,11 @@ public partial class GameManager : Singleton<GameManager>
    		SaveLoad.Save();
    		if (won)
    		{
-		   	GA.API.Design.NewEvent("Competition:Won", (float) CSM);   		
+		   	GA.API.Design.NewEvent("Competition:Won", CSM);   		
    		}
    		else
    		{
-		   	GA.API.Design.NewEvent("Competition:Lost", (float) CSM);   		
+		   	GA.API.Design.NewEvent("Competition:Lost", CSM);   		
    		}
    		
    		if (opponentsCompetitionThrows != null && playersCompetitionThrows.Count != (opponentsCompetitionThrows.Count))
@@ -684,21 +673,21 @@ public partial class GameManager : Singleton<GameManager>
    			if (request.IsRequestIgnored())
    			{
    				Debug.LogWarning("GameManager::FetchCompetitorFromServer - server ignored our fetch request. Response text: " + request.GetWWWRequest().text);
-   				GA.API.Design.NewEvent("Competition:FetchFailure:RequestIgnored", (float) Time.realtimeSinceStartup);
+   				GA.API.Design.NewEvent("Competition:FetchFailure:RequestIgnored", Time.realtimeSinceStartup);
    				isFetchingCompetitor = false;
    				yield break;
    			}
    			else if (! string.IsNullOrEmpty (request.GetWWWRequest().error))
    			{
    				Debug.LogError("GameManager::FetchCompetitorFromServer - web request error: " + request.GetWWWRequest().error);
-   				GA.API.Design.NewEvent("Competition:FetchFailure:" + request.GetWWWRequest().error, (float) Time.realtimeSinceStartup);
+   				GA.API.Design.NewEvent("Competition:FetchFailure:" + request.GetWWWRequest().error, Time.realtimeSinceStartup);
    				isFetchingCompetitor = false;
    				yield break;
    			}
    			else
    			{
 	   			Debug.LogWarning("GameManager::FetchCompetitorFromServer - got null from request.GetScores. This is NOT OK. Huh!");
-	   			GA.API.Design.NewEvent("Competition:FetchFailure:NullFromServer", (float) Time.realtimeSinceStartup);
+	   			GA.API.Design.NewEvent("Competition:FetchFailure:NullFromServer", Time.realtimeSinceStartup);
    				isFetchingCompetitor = false;
    				yield break;   				
    			}
@@ -727,7 +716,7 @@ public partial class GameManager : Singleton<GameManager>
 		
 		if (CompetitionList.Count == 0)
 		{
-			GA.API.Design.NewEvent("Competition:FetchFailure:NoSuitableCompetitions", (float) CSM);
+			GA.API.Design.NewEvent("Competition:FetchFailure:NoSuitableCompetitions", CSM);
 			Debug.LogWarning("GameManager::FetchCompetitorFromServer - no competition scores received from server. FAIL!");
 			fetchingCompetitorFailed = true;
 			isFetchingCompetitor = false;

@@ -467,21 +467,21 @@ public partial class GameManager : Singleton<GameManager> {
 		// The saved screen positions are clamped to the screen first, so buttons saved on a larger
 		// display stay reachable. They are converted to world space after clamping, and z is set
 		// to 0.
-		Vector3 newThrowButtonPos = (Vector3)throwButtonPos;
+		Vector3 newThrowButtonPos = throwButtonPos;
 		newThrowButtonPos.x = Mathf.Clamp(newThrowButtonPos.x, 0, Screen.width);
 		newThrowButtonPos.y = Mathf.Clamp(newThrowButtonPos.y, 0, Screen.height);
 		newThrowButtonPos = Camera.main.ScreenToWorldPoint(newThrowButtonPos);
 		newThrowButtonPos.z = 0;
 		throwButton.transform.position = newThrowButtonPos;
 		
-		Vector3 newLeftStepButtonPos = (Vector3)leftStepButtonPos;
+		Vector3 newLeftStepButtonPos = leftStepButtonPos;
 		newLeftStepButtonPos.x = Mathf.Clamp(newLeftStepButtonPos.x, 0, Screen.width);
 		newLeftStepButtonPos.y = Mathf.Clamp(newLeftStepButtonPos.y, 0, Screen.height);
 		newLeftStepButtonPos = Camera.main.ScreenToWorldPoint(newLeftStepButtonPos);
 		newLeftStepButtonPos.z = 0;
 		leftStepButton.transform.position = newLeftStepButtonPos;
 
-		Vector3 newRightStepButtonPos = (Vector3)rightStepButtonPos;
+		Vector3 newRightStepButtonPos = rightStepButtonPos;
 		newRightStepButtonPos.x = Mathf.Clamp(newRightStepButtonPos.x, 0, Screen.width);
 		newRightStepButtonPos.y = Mathf.Clamp(newRightStepButtonPos.y, 0, Screen.height);
 		newRightStepButtonPos = Camera.main.ScreenToWorldPoint(newRightStepButtonPos);
@@ -534,7 +534,7 @@ public partial class GameManager : Singleton<GameManager> {
 				float? competitorScore = CurrentCompetitionTop.GetScore(0);
 				
 				if(competitorScore != null) {
-					Singleton<Score>.Instance.SetText(STools.GetTextValue("Game_Beat_N_m", (float)((float?)CurrentCompetitionTop.GetScore(0)), 2));
+					Singleton<Score>.Instance.SetText(STools.GetTextValue("Game_Beat_N_m", competitorScore.Value, 2));
 				}else {
 					Singleton<Score>.Instance.SetText(STools.GetTextValue("Game_Throw!"));
 				}

@@ -315,7 +315,6 @@ public partial class GameManager : Singleton<GameManager>
 					{
 						FriendDailyTop.Add(playerId, scoreInfo.GetString("pn"), scoreInfo.score, scoreInfo.appData);
 						friendDailyTopScoreRemote = scoreInfo.score;
-						friendDailyTopScoreRemote = scoreInfo.score;
 					}
 					else
 					{
@@ -444,7 +443,7 @@ public partial class GameManager : Singleton<GameManager>
 				todaysBestResult			= worldDailyTopScoreRemote;
 				tbrut						= Time.time;
 				tbrs						= PlayerControl.Calc(todaysBestResult, tbrut);
-				superSkillDistances[FormatAsDate(System.DateTime.Now)] = worldDailyTopScoreRemote;;
+				superSkillDistances[FormatAsDate(System.DateTime.Now)] = worldDailyTopScoreRemote;
 				ssduts[FormatAsDate(System.DateTime.Now)] = tbrut;
 				ssds[FormatAsDate(System.DateTime.Now)]	= PlayerControl.Calc(worldDailyTopScoreRemote, tbrut);
 			}
@@ -464,7 +463,7 @@ public partial class GameManager : Singleton<GameManager>
 					todaysBestResult			= countryDailyTopScoreRemote;
 					tbrut						= Time.time;
 					tbrs						= PlayerControl.Calc(todaysBestResult, tbrut);
-					superSkillDistances[FormatAsDate(System.DateTime.Now)] = countryDailyTopScoreRemote;;
+					superSkillDistances[FormatAsDate(System.DateTime.Now)] = countryDailyTopScoreRemote;
 					ssduts[FormatAsDate(System.DateTime.Now)] = tbrut;
 					ssds[FormatAsDate(System.DateTime.Now)]	= PlayerControl.Calc(countryDailyTopScoreRemote, tbrut);
 				}
@@ -514,7 +513,7 @@ public partial class GameManager : Singleton<GameManager>
 				}
 			}
 			
-			GA.API.Design.NewEvent("GetScores:FriendScores", (float)friendAlltimeScores);
+			GA.API.Design.NewEvent("GetScores:FriendScores", friendAlltimeScores);
 			
 			// Social achievements are sent only when xiitor is false. Distance achievements also
 			// need a positive todaysBestResult.
@@ -671,7 +670,6 @@ public partial class GameManager : Singleton<GameManager>
 	// call this when user has just scored so new score gets published. setting score to 0 updates all scores
 	private IEnumerator SendHighScoreEntryToServer(string scoreType, HighScoreListEntry entry, bool overWrite)
 	{
-		Dictionary<string, object> scoresVerifyData = null;
 		SelsarenScoresWriteRequest request = null;
 
 		// overWrite chooses between an update and an insert of the row. Both requests send only
@@ -711,9 +709,6 @@ public partial class GameManager : Singleton<GameManager>
 	private IEnumerator SyncHighScoresToServer(float currentThrowResult = 0f)
 	{
 		List<SelsarenScoreInfo> scoresToSend = new List<SelsarenScoreInfo>();
-
-		DateTime currDate = DateTime.Now;
-		int currDayNum = GetDayOfYear(currDate);
 
 		HighScoreListEntry friendAlltimeTopEntry = FriendAlltimeTop.GetBestEntry(PlayerId);
 		HighScoreListEntry friendDailyTopEntry = FriendDailyTop.GetBestEntry(PlayerId);

@@ -19,9 +19,9 @@ public partial class GameManager : Singleton<GameManager>
     private IEnumerator RefreshMenuAfterReceivingScores() {
         if (IsWindowActive(leaderboardsWindow)) {
             leaderboardsWindow.DeactivateWindow();
-            int throwNumStart = Instance.GetThrowNumber();
+            int throwNumStart = throwNumber;
             yield return new WaitForSeconds(leaderboardsWindow.moveAnimationTime);
-            if (Instance.GetThrowNumber() == throwNumStart) {
+            if (throwNumber == throwNumStart) {
                 leaderboardsWindow.SetHighscoreList();
                 leaderboardsWindow.ActivateWindow();
             }
@@ -29,10 +29,10 @@ public partial class GameManager : Singleton<GameManager>
         // The result window is rebuilt only when the provider session is up, regardless of the
         // SOME status. A new instance replaces the old one rather than refreshing it in place.
         if (IsPlayerLoggedIn(false) && IsWindowActive(resultWindow)) {
-            int throwNumStart = Instance.GetThrowNumber();
+            int throwNumStart = throwNumber;
             resultWindow.DeactivateWindow();
             yield return new WaitForSeconds(resultWindow.moveAnimationTime);
-            if (Instance.GetThrowNumber() == throwNumStart) {
+            if (throwNumber == throwNumStart) {
                 Destroy(resultWindow.gameObject);
                 resultWindow = Instantiate(resultWindowPrefab) as ResultWindowController;
                 // The instance is deactivated before it is parented under the camera anchor, so
@@ -137,10 +137,10 @@ public partial class GameManager : Singleton<GameManager>
             return false;
         }
         else if (socialProvider == SocialProvider.Facebook) {
-            Instance.LoginFacebook();
+            LoginFacebook();
         }
         else if (socialProvider == SocialProvider.GameCenter || socialProvider == SocialProvider.GooglePlayGames) {
-            Instance.LoginUnitySocial();
+            LoginUnitySocial();
         }
         return true;
     }
@@ -640,15 +640,14 @@ public partial class GameManager : Singleton<GameManager>
         List<object> toIds = (List<object>)toPair;
         List<string> nonPlayingFriends = GetNonPlayingFriendIds();
         int sentInvites = 0;
-        foreach (string friendIdGeneric in toIds) {
-            string friendId = friendIdGeneric;
+        foreach (string friendId in toIds) {
             if (!nonPlayingFriends.Contains(friendId)) {
                 // Not the right ID -> destroy!
                 string destroyRequest;
                 if (toIds.Count > 1) {
-                    destroyRequest = "" + requestId + "_" + friendId + "?method=delete";
+                    destroyRequest = requestId + "_" + friendId + "?method=delete";
                 } else {
-                    destroyRequest = "" + requestId + "";
+                    destroyRequest = requestId;
                 }
                 FB.API(destroyRequest, HttpMethod.DELETE, delegate(FBResult result2) {
                 });
@@ -661,7 +660,7 @@ public partial class GameManager : Singleton<GameManager>
                 sentInvites++;
             }
         }
-        GA.API.Design.NewEvent("InviteFriends:SentInvites", (float)sentInvites);
+        GA.API.Design.NewEvent("InviteFriends:SentInvites", sentInvites);
     }
     #endregion
     #region adjust controls
@@ -697,8 +696,7 @@ public partial class GameManager : Singleton<GameManager>
         int index = 0;
         foreach (string countryName in CountryArrays.Names) {
             if (locationName.Contains(countryName)) {
-                string abbreviation = CountryArrays.Abbreviations[index];
-                return abbreviation;
+                return CountryArrays.Abbreviations[index];
             }
             index++;
         }

@@ -332,7 +332,7 @@ public partial class GameManager : Singleton<GameManager> {
 		// Scores are sent as hundredths: 84.567 m rounds to 84.57 and is reported as 8457.
 		// Anything at or below 1 (0.01 m) is not sent.
 		long socialScore = (long)(100f * System.Math.Round(Singleton<Score>.Instance.score, 2));
-		if (socialScore <= (long)1) {
+		if (socialScore <= 1) {
 			return;
 		}
 		string leaderboardId = string.Empty;
@@ -567,7 +567,7 @@ public partial class GameManager : Singleton<GameManager> {
 					competitionResultWindow.DeactivateWindow();
 				}
 				if (competitionFinishedWindow == null) {
-					competitionFinishedWindow = UnityEngine.Object.Instantiate(competitionFinishedWindowPrefab) as CompetitionFinishedWindowController;
+					competitionFinishedWindow = Instantiate(competitionFinishedWindowPrefab) as CompetitionFinishedWindowController;
 					competitionFinishedWindow.gameObject.SetActive(false);
 					competitionFinishedWindow.transform.parent = centerCameraAnchor;
 				}
@@ -581,7 +581,7 @@ public partial class GameManager : Singleton<GameManager> {
 					competitionResultWindow.DeactivateWindow();
 				}
 				if (competitionFinishedWindow == null) {
-					competitionFinishedWindow = UnityEngine.Object.Instantiate(competitionFinishedWindowPrefab) as CompetitionFinishedWindowController;
+					competitionFinishedWindow = Instantiate(competitionFinishedWindowPrefab) as CompetitionFinishedWindowController;
 					competitionFinishedWindow.gameObject.SetActive(false);
 					competitionFinishedWindow.transform.parent = centerCameraAnchor;
 				}
@@ -605,7 +605,7 @@ public partial class GameManager : Singleton<GameManager> {
 				competitionFinishedWindow.DeactivateWindow();
 			}
 			if (rateWindow == null) {
-				rateWindow = UnityEngine.Object.Instantiate(rateWindowPrefab) as RateWindowController;
+				rateWindow = Instantiate(rateWindowPrefab) as RateWindowController;
 				rateWindow.gameObject.SetActive(false);
 				rateWindow.transform.parent = centerCameraAnchor;
 			}
@@ -666,7 +666,7 @@ public partial class GameManager : Singleton<GameManager> {
 		else if (throwNumber - lastInterstitialThrowNumber >= interstitialThrowFrequency) {
 			// Counting happens here, so each call that reaches this branch is logged as a display.
 			interstitialsDisplayed++;
-			GA.API.Design.NewEvent("Ads:ShowInterstitial", (float)interstitialsDisplayed);
+			GA.API.Design.NewEvent("Ads:ShowInterstitial", interstitialsDisplayed);
 			return true;
 		}
 		else {
@@ -675,15 +675,9 @@ public partial class GameManager : Singleton<GameManager> {
 	}
 	
 	private bool ShouldAskRating() {
-		bool retVal = false;
-		
 		// Asks at most once, after at least 5 throws, from the second game start or after 30
 		// throws, and only on today's best or a throw over 80 m after 15 throws.
-		if (askRating && !ratingAsked && (gameStartCount >= 1 || throwNumber > 30) && throwNumber >= 5 && player.javelin.landedTime > 0.0f && (Singleton<Score>.Instance.score == todaysBestResult || (Singleton<Score>.Instance.score > 80.0f && throwNumber > 15))) {
-			retVal = true;
-		}
-		
-		return retVal;
+		return askRating && !ratingAsked && (gameStartCount >= 1 || throwNumber > 30) && throwNumber >= 5 && player.javelin.landedTime > 0.0f && (Singleton<Score>.Instance.score == todaysBestResult || (Singleton<Score>.Instance.score > 80.0f && throwNumber > 15));
 	}
 	
 	public void DelayedEnableResultWindow() {

@@ -138,8 +138,7 @@ public partial class GameManager : Singleton<GameManager>{
 	}
 	
 	public bool IsDebugLogging(){
-		bool isDebugging = false;
-		return isDebugging;
+		return false;
 	}
 	
 	private System.Collections.IEnumerator MonitorAutomaticRecording(){

@@ -456,10 +456,7 @@ public partial class GameManager : Singleton<GameManager>
 
     // Example: at 320 dpi a 1920 px screen is 152.4 mm tall, a quarter of that is 38.1 mm, and a
     // measured 10 mm gives min(1.5, 3.81) = 1.5.
-    float   TargetScale        = Mathf.Min(15f / diameterMm, 
-                                          screenHeightMm/4f / diameterMm);
-
-    buttonScale = TargetScale; 
+    buttonScale = Mathf.Min(15f / diameterMm, screenHeightMm/4f / diameterMm);
   }
   
   /// <summary>
@@ -510,9 +507,7 @@ public partial class GameManager : Singleton<GameManager>
       RaycastHit hit;
       if(Physics.Raycast(ray, out hit, 1000f))
       {
-        var hitCollider = hit.collider;
-        
-        GameObject hitObject = hitCollider.gameObject;
+        GameObject hitObject = hit.collider.gameObject;
 
         if(hitObject.transform.FindChild("AdjustableControl") != null)
         {
@@ -579,9 +574,7 @@ public partial class GameManager : Singleton<GameManager>
       RaycastHit hit;
       if(Physics.Raycast(ray, out hit, 1000f))
       {
-        var hitCollider = hit.collider;
-        
-        GameObject hitObject = hitCollider.gameObject;
+        GameObject hitObject = hit.collider.gameObject;
 
         // Swipe buttons are tracked per finger, so sliding onto a new button releases the old one
         // and presses the new one once.
@@ -636,7 +629,7 @@ public partial class GameManager : Singleton<GameManager>
           !IsWindowActive(competitionResultWindow) &&
           player.GetCurrentThrowPhase() != PlayerControl.ThrowPhase.Throwing)
     {
-      GA.API.Design.NewEvent("SuperskillInfo:ShowBasic", GameManager.Instance.gameStartCount);
+      GA.API.Design.NewEvent("SuperskillInfo:ShowBasic", gameStartCount);
 
       player.enabled = false;
       Score.Instance.gameObject.SetActive(false);

@@ -464,7 +464,7 @@ public partial class GameManager : Singleton<GameManager> {
 			bool wasActive = countryButton.gameObject.activeSelf;
 			countryButton.gameObject.SetActive(true);
 			SpriteRenderer spriteRenderer = countryButton.gameObject.GetComponentsInChildren<SpriteRenderer>(true)[0];
-			spriteRenderer.sprite = Singleton<GameManager>.Instance.GetCountryFlagSprite(playerCountryCode);
+			spriteRenderer.sprite = GetCountryFlagSprite(playerCountryCode);
 			
 			countryButton.gameObject.SetActive(wasActive);
 		} else {
@@ -525,7 +525,7 @@ public partial class GameManager : Singleton<GameManager> {
 		string systemLanguage = UnityEngine.Application.systemLanguage.ToString();
 		// Guard kept so the analytics event name never concatenates a null.
 		if (systemLanguage == null) systemLanguage = string.Empty;
-		GA.API.Design.NewEvent("SystemLanguage:" + systemLanguage, (float)gameStartCount);
+		GA.API.Design.NewEvent("SystemLanguage:" + systemLanguage, gameStartCount);
 		// If this hasn't been set yet
 		if (languageCode == string.Empty) {
 			if (Application.systemLanguage == SystemLanguage.Finnish) {  // Finnish
@@ -559,14 +559,13 @@ public partial class GameManager : Singleton<GameManager> {
 		string gaLanguage = languageCode;
 		// An empty code is reported as English in analytics.
 		if (gaLanguage == string.Empty) gaLanguage = "en";
-		GA.API.Design.NewEvent("Language:" + gaLanguage, (float)gameStartCount);
+		GA.API.Design.NewEvent("Language:" + gaLanguage, gameStartCount);
 		
 		
 		// This writes the backing field rather than the property, so it avoids a score fetch here.
 		// Scores are fetched just below.
 		if (isDefaultCountryCode && string.IsNullOrEmpty(PlayerCountryCode)) {
-			string cc = GetDefaultCountryCode();
-			playerCountryCode = cc;
+			playerCountryCode = GetDefaultCountryCode();
 		}
 		
 		SelsarenScoresApi.Instance.appVersion = gameVersion;
@@ -589,7 +588,7 @@ public partial class GameManager : Singleton<GameManager> {
 		gestureReader.RegisterMoveHandler(MoveHandler);
 		gestureReader.RegisterReleaseHandler(ReleaseHandler);
 		
-		GA.API.Design.NewEvent("GameRun", (float)gameStartCount);
+		GA.API.Design.NewEvent("GameRun", gameStartCount);
 		
 		// These subscriptions are added only here. Because duplicate instances return early above,
 		// only the surviving instance registers them.
@@ -611,7 +610,7 @@ public partial class GameManager : Singleton<GameManager> {
 	}
 	
 	public void OnEveryplayUploadDidComplete (int videoId) {
-		GA.API.Design.NewEvent("Video:UploadComplete", (float)gameStartCount);
+		GA.API.Design.NewEvent("Video:UploadComplete", gameStartCount);
 	}
 	
 	public bool IsEveryplayReadyForRecording () {
@@ -638,7 +637,7 @@ public partial class GameManager : Singleton<GameManager> {
 		LanguageManager.Instance.ChangeLanguage(newLanguageCode);
 		
 		if (saveOnChange) {
-			GA.API.Design.NewEvent("ChangeLanguage:" + newLanguageCode, (float)gameStartCount);
+			GA.API.Design.NewEvent("ChangeLanguage:" + newLanguageCode, gameStartCount);
 			SaveLoad.Save();
 		}
 	}
