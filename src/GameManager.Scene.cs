@@ -163,13 +163,13 @@ public partial class GameManager : Singleton<GameManager> {
 		watermarkText = GameObject.Find("WatermarkText");
 		watermarkText.SetActive(false);
 		
-		superSkillInfoButton.OnClick += new System.Action(EnableSuperSkillInfoWindow);
+		superSkillInfoButton.OnClick += EnableSuperSkillInfoWindow;
 		
-		gameMenuButton.OnClick += new System.Action(EnableGameMenuWindow);
+		gameMenuButton.OnClick += EnableGameMenuWindow;
 		
-		restartButton.OnClick += new System.Action(RestartNow);
+		restartButton.OnClick += RestartNow;
 		
-		helpButton.OnClick += new System.Action(EnableHelp);
+		helpButton.OnClick += EnableHelp;
 		
 		isHelpOn = false;
 		helpGameObject.SetActive(false);
@@ -196,7 +196,7 @@ public partial class GameManager : Singleton<GameManager> {
 		countryButton = GameObject.Find("CountryButton").GetComponent<tk2dUIItem>();
 		SetCountryButtonFlag();
 		
-		countryButton.OnClick += new System.Action(EnableCountrySelection);
+		countryButton.OnClick += EnableCountrySelection;
 		
 		// Trophies
 		
@@ -205,7 +205,7 @@ public partial class GameManager : Singleton<GameManager> {
 		}
 		
 		trophyButton = GameObject.Find("TrophyButton").GetComponent<tk2dUIItem>();
-		trophyButton.OnClick += new System.Action(EnableTrophiesMenu);
+		trophyButton.OnClick += EnableTrophiesMenu;
 		SetTrophyButton();
 		
 		// Goodies
@@ -215,7 +215,7 @@ public partial class GameManager : Singleton<GameManager> {
 		}
 		
 		goodiesButton = GameObject.Find("GoodiesButton").GetComponent<tk2dUIItem>();
-		goodiesButton.OnClick += new System.Action(EnableGoodiesWindow);
+		goodiesButton.OnClick += EnableGoodiesWindow;
 		
 		UpdateGoodiesButtonText();
 		
@@ -229,7 +229,7 @@ public partial class GameManager : Singleton<GameManager> {
 		
 		competitionButton = GameObject.Find("CompetitionButton").GetComponent<tk2dUIItem>();
 		
-		competitionButton.OnClick += new System.Action(EnableCompetitionWindow);
+		competitionButton.OnClick += EnableCompetitionWindow;
 		
 		// The competition button requires a best result of at least 60 today, super skill of at
 		// least 25, and at least one throw. After it has been shown more than 3 times, the bobbing
