@@ -131,11 +131,11 @@ public class STools
 	{
 		CultureInfo culture = CultureInfo.InvariantCulture;
 		
-		int Year = culture.Calendar.GetYear(time);
-		int Month = culture.Calendar.GetMonth(time);
-		int Day = culture.Calendar.GetDayOfMonth(time);
+		int year = culture.Calendar.GetYear(time);
+		int month = culture.Calendar.GetMonth(time);
+		int day = culture.Calendar.GetDayOfMonth(time);
 		
-		return Year+"-"+Month+"-"+Day;
+		return year+"-"+month+"-"+day;
 	}
 	
 	public static string FormatAsTimestamp(System.DateTime time)

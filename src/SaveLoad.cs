@@ -204,12 +204,10 @@ public class SaveLoad : MonoBehaviour {
     private static bool LoadV6() {
         GameManager gm = Singleton<GameManager>.Instance;
 
-        gm.askRating = PlayerPrefs.GetInt( "AR", 1 ) == 1 ? true : false;
+        gm.askRating = PlayerPrefs.GetInt( "AR", 1 ) == 1;
         // Every successful read of GSC counts one more game start. A first start with no save
         // gives 1.
         gm.gameStartCount = PlayerPrefs.GetInt( "GSC", 0 ) + 1;
-
-        string version = PlayerPrefs.GetString( "GV", string.Empty );
 
         // If the stored provider name matches none of the known names, socialProvider keeps its
         // current value.
@@ -227,8 +225,7 @@ public class SaveLoad : MonoBehaviour {
         gm.AlltimeBestResult = PlayerPrefs.GetFloat( "ATBEST", 0f );
         gm.abrut = Time.time;
         gm.abrs = PlayerControl.Calc( gm.AlltimeBestResult, gm.abrut );
-        bool isDefaultCountryCode = PlayerPrefs.GetInt( "PCCD", 0 ) == 1 ? true : false;
-        gm.isDefaultCountryCode = isDefaultCountryCode;
+        gm.isDefaultCountryCode = PlayerPrefs.GetInt( "PCCD", 0 ) == 1;
         string loadedPlayerCountryCode = PlayerPrefs.GetString( "PCC", string.Empty );
         if ( !string.IsNullOrEmpty( loadedPlayerCountryCode ) ) {
             gm.SetLoadedPlayerCountryCode( loadedPlayerCountryCode );
@@ -430,10 +427,10 @@ public class SaveLoad : MonoBehaviour {
         } else {
             Debug.LogError( "SaveLoad::LoadV6 - loading thrower type " + throwerTypeStr + " not supported" );
         }
-        gm.isGrandStandGoodieEnabled = PlayerPrefs.GetInt( "GSE", 0 ) == 1 ? true : false;
+        gm.isGrandStandGoodieEnabled = PlayerPrefs.GetInt( "GSE", 0 ) == 1;
         // The stored int is cast to the enum with no range check. A missing key gives value 2.
         gm.recordingSetting = (GameManager.RecordingSetting) PlayerPrefs.GetInt( "RO", 2 );
-        gm.superSkillLearned = PlayerPrefs.GetInt( "SSL", 0 ) == 1 ? true : false;
+        gm.superSkillLearned = PlayerPrefs.GetInt( "SSL", 0 ) == 1;
         gm.csm = PlayerPrefs.GetFloat( "CSM", 0 );
         // vitaminsReceived and its check value are refreshed together so later comparisons use
         // this load's time stamp.
@@ -488,10 +485,8 @@ public class SaveLoad : MonoBehaviour {
     private static bool LoadV5() {
         GameManager gm = Singleton<GameManager>.Instance;
 
-        gm.askRating = PlayerPrefs.GetInt( "AR", 1 ) == 1 ? true : false;
+        gm.askRating = PlayerPrefs.GetInt( "AR", 1 ) == 1;
         gm.gameStartCount = PlayerPrefs.GetInt( "GSC", 0 ) + 1;
-
-        string version = PlayerPrefs.GetString( "GV", string.Empty );
 
         string usedSocial = PlayerPrefs.GetString( "SOCIAL", "Facebook" );
         if ( usedSocial == "Facebook" ) {
@@ -507,8 +502,7 @@ public class SaveLoad : MonoBehaviour {
         gm.AlltimeBestResult = PlayerPrefs.GetFloat( "ATBEST", 0f );
         gm.abrut = Time.time;
         gm.abrs = PlayerControl.Calc( gm.AlltimeBestResult, gm.abrut );
-        bool isDefaultCountryCode = PlayerPrefs.GetInt( "PCCD", 0 ) == 1 ? true : false;
-        gm.isDefaultCountryCode = isDefaultCountryCode;
+        gm.isDefaultCountryCode = PlayerPrefs.GetInt( "PCCD", 0 ) == 1;
         string loadedPlayerCountryCode = PlayerPrefs.GetString( "PCC", string.Empty );
         if ( !string.IsNullOrEmpty( loadedPlayerCountryCode ) ) {
             gm.SetLoadedPlayerCountryCode( loadedPlayerCountryCode );
@@ -692,9 +686,9 @@ public class SaveLoad : MonoBehaviour {
         } else {
             Debug.LogError( "SaveLoad::LoadV5 - loading thrower type " + throwerTypeStr + " not supported" );
         }
-        gm.isGrandStandGoodieEnabled = PlayerPrefs.GetInt( "GSE", 0 ) == 1 ? true : false;
+        gm.isGrandStandGoodieEnabled = PlayerPrefs.GetInt( "GSE", 0 ) == 1;
         gm.recordingSetting = (GameManager.RecordingSetting) PlayerPrefs.GetInt( "RO", 2 );
-        gm.superSkillLearned = PlayerPrefs.GetInt( "SSL", 0 ) == 1 ? true : false;
+        gm.superSkillLearned = PlayerPrefs.GetInt( "SSL", 0 ) == 1;
         gm.csm = PlayerPrefs.GetFloat( "CSM", 0 );
         gm.vitaminsReceived = PlayerPrefs.GetString( "VR" );
         gm.vrut = Time.realtimeSinceStartup;
@@ -734,10 +728,8 @@ public class SaveLoad : MonoBehaviour {
     private static bool LoadV4() {
         GameManager gm = Singleton<GameManager>.Instance;
 
-        gm.askRating = PlayerPrefs.GetInt( "AR", 1 ) == 1 ? true : false;
+        gm.askRating = PlayerPrefs.GetInt( "AR", 1 ) == 1;
         gm.gameStartCount = PlayerPrefs.GetInt( "GSC", 0 ) + 1;
-
-        string version = PlayerPrefs.GetString( "GV", string.Empty );
 
         string usedSocial = PlayerPrefs.GetString( "SOCIAL", "Facebook" );
         if ( usedSocial == "Facebook" ) {
@@ -753,8 +745,7 @@ public class SaveLoad : MonoBehaviour {
         gm.AlltimeBestResult = PlayerPrefs.GetFloat( "ATBEST", 0f );
         gm.abrut = Time.time;
         gm.abrs = PlayerControl.Calc( gm.AlltimeBestResult, gm.abrut );
-        bool isDefaultCountryCode = PlayerPrefs.GetInt( "PCCD", 0 ) == 1 ? true : false;
-        gm.isDefaultCountryCode = isDefaultCountryCode;
+        gm.isDefaultCountryCode = PlayerPrefs.GetInt( "PCCD", 0 ) == 1;
         string loadedPlayerCountryCode = PlayerPrefs.GetString( "PCC", string.Empty );
         if ( !string.IsNullOrEmpty( loadedPlayerCountryCode ) ) {
             gm.SetLoadedPlayerCountryCode( loadedPlayerCountryCode );
@@ -889,9 +880,9 @@ public class SaveLoad : MonoBehaviour {
         } else {
             Debug.LogError( "SaveLoad::LoadV4 - loading thrower type " + throwerTypeStr + " not supported" );
         }
-        gm.isGrandStandGoodieEnabled = PlayerPrefs.GetInt( "GSE", 0 ) == 1 ? true : false;
+        gm.isGrandStandGoodieEnabled = PlayerPrefs.GetInt( "GSE", 0 ) == 1;
         gm.recordingSetting = (GameManager.RecordingSetting) PlayerPrefs.GetInt( "RO", 2 );
-        gm.superSkillLearned = PlayerPrefs.GetInt( "SSL", 0 ) == 1 ? true : false;
+        gm.superSkillLearned = PlayerPrefs.GetInt( "SSL", 0 ) == 1;
 
 
         // Version 4 hashes neither the zen flag, csm nor vitamins, and those values are not read
@@ -928,7 +919,7 @@ public class SaveLoad : MonoBehaviour {
     private static bool LoadV3() {
         GameManager gm = Singleton<GameManager>.Instance;
 
-        gm.askRating = PlayerPrefs.GetInt( "AR", 1 ) == 1 ? true : false;
+        gm.askRating = PlayerPrefs.GetInt( "AR", 1 ) == 1;
         gm.gameStartCount = PlayerPrefs.GetInt( "GSC", 0 ) + 1;
 
         string version = PlayerPrefs.GetString( "GV", string.Empty );
@@ -952,8 +943,7 @@ public class SaveLoad : MonoBehaviour {
         gm.AlltimeBestResult = PlayerPrefs.GetFloat( "ATBEST", 0f );
         gm.abrut = Time.time;
         gm.abrs = PlayerControl.Calc( gm.AlltimeBestResult, gm.abrut );
-        bool isDefaultCountryCode = PlayerPrefs.GetInt( "PCCD", 0 ) == 1 ? true : false;
-        gm.isDefaultCountryCode = isDefaultCountryCode;
+        gm.isDefaultCountryCode = PlayerPrefs.GetInt( "PCCD", 0 ) == 1;
         string loadedPlayerCountryCode = PlayerPrefs.GetString( "PCC", string.Empty );
         if ( !string.IsNullOrEmpty( loadedPlayerCountryCode ) ) {
             gm.SetLoadedPlayerCountryCode( loadedPlayerCountryCode );
@@ -1056,9 +1046,9 @@ public class SaveLoad : MonoBehaviour {
         } else {
             Debug.LogError( "SaveLoad::LoadV3 - loading thrower type " + throwerTypeStr + " not supported" );
         }
-        gm.isGrandStandGoodieEnabled = PlayerPrefs.GetInt( "GSE", 0 ) == 1 ? true : false;
+        gm.isGrandStandGoodieEnabled = PlayerPrefs.GetInt( "GSE", 0 ) == 1;
         gm.recordingSetting = (GameManager.RecordingSetting) PlayerPrefs.GetInt( "RO", 2 );
-        gm.superSkillLearned = PlayerPrefs.GetInt( "SSL", 0 ) == 1 ? true : false;
+        gm.superSkillLearned = PlayerPrefs.GetInt( "SSL", 0 ) == 1;
 
 
         // Version 3 hashes no bonus string, and SB is not read at all, so bonuses stay as they
