@@ -75,11 +75,10 @@ public class SelsarenScoresApi : Singleton<SelsarenScoresApi>
 		}
 		if (string.IsNullOrEmpty(playerId))
 		{
-			Debug.LogError("SelsarenScoresRequestApi::InsertScore - Empty player id was supplied.");
+			Debug.LogError("SelsarenScoresApi::InsertScore - Empty player id was supplied.");
 			return null;
 		}
-		SelsarenScoresWriteRequest request = new SelsarenScoresWriteRequest(scoreType, playerId, score, appData, SelsarenScoresWriteRequest.WriteMode.Insert);
-		return request;
+		return new SelsarenScoresWriteRequest(scoreType, playerId, score, appData, SelsarenScoresWriteRequest.WriteMode.Insert);
 	}
 	
 	/// <summary>
@@ -105,11 +104,10 @@ public class SelsarenScoresApi : Singleton<SelsarenScoresApi>
 		}
 		if (string.IsNullOrEmpty(playerId))
 		{
-			Debug.LogError("SelsarenScoresRequestApi::UpdateScore - Empty player id was supplied.");
+			Debug.LogError("SelsarenScoresApi::UpdateScore - Empty player id was supplied.");
 			return null;
 		}
-		SelsarenScoresWriteRequest request = new SelsarenScoresWriteRequest(scoreType, playerId, score, appData, SelsarenScoresWriteRequest.WriteMode.Overwrite);
-		return request;
+		return new SelsarenScoresWriteRequest(scoreType, playerId, score, appData, SelsarenScoresWriteRequest.WriteMode.Overwrite);
 	}
 	
 	/// <summary>
@@ -132,11 +130,10 @@ public class SelsarenScoresApi : Singleton<SelsarenScoresApi>
 		}
 		if (scores == null || scores.Count == 0)
 		{
-			Debug.LogError("SelsarenScoresRequestApi::UpdateScores - Parameter scores was null or empty.");
+			Debug.LogError("SelsarenScoresApi::UpdateScores - Parameter scores was null or empty.");
 			return null;
 		}
-		SelsarenScoresWriteRequest request = new SelsarenScoresWriteRequest(scores, scoresVerifyData, SelsarenScoresWriteRequest.WriteMode.Overwrite);
-		return request;
+		return new SelsarenScoresWriteRequest(scores, scoresVerifyData, SelsarenScoresWriteRequest.WriteMode.Overwrite);
 	}
 
 	/// <summary>
@@ -157,8 +154,7 @@ public class SelsarenScoresApi : Singleton<SelsarenScoresApi>
 			return null;
 		}
 
-		SelsarenScoresFetchRequest request = new SelsarenScoresFetchRequest(filters);
-		return request;
+		return new SelsarenScoresFetchRequest(filters);
 	}
 
 	#endregion "Request Methods"
@@ -366,9 +362,8 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
             }
         }
 
-       /// all nums come as longs
-        long intVal = (long)responseObject["tsc"];
-        return (int)intVal;
+        // all nums come as longs
+        return (int)(long)responseObject["tsc"];
     }
 
     /// <summary>
@@ -386,14 +381,13 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
             }
         }
 
-        /// inner objects are parsed as Dictionaries
+        // inner objects are parsed as Dictionaries
         if (responseObject.ContainsKey("td"))
         {
             Dictionary<string, object> topDetails = (Dictionary<string, object>)responseObject["td"];
             if (topDetails != null && topDetails.ContainsKey(scoreType))
             {
-                Dictionary<string, object> topDetailsItem = (Dictionary<string, object>)topDetails[scoreType];
-                return topDetailsItem;
+                return (Dictionary<string, object>)topDetails[scoreType];
             }
         }
         return null;
@@ -416,7 +410,7 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
 
         string raw = request.text; // bytes to string ascii
 
-     /// inner objects are parsed as Dictionaries, Lists, ints, strings and booleans
+     // inner objects are parsed as Dictionaries, Lists, ints, strings and booleans
      Dictionary<string, object> scoresObject = responseObject.ContainsKey("scores") ? responseObject["scores"] as Dictionary<string, object> : null;
      if (scoresObject == null)
      {
@@ -442,7 +436,7 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
              si++;
              Dictionary<string, object> s = (Dictionary<string, object>)o;
 
-             /// required keys
+             // required keys
              object playerId = null, publicPlayerId = null, scoreStr = null, performTimeStr = null, appData = null;
 
              bool ok = s.TryGetValue("pid", out playerId);
@@ -451,7 +445,7 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
                  Debug.LogError("SelsarenScoresFetchRequest::GetScores - JSON object at index " + si + " misses element pid (player id). JSON Response: " + raw);
                  continue;
              }
-             /// public player id is optional
+             // public player id is optional
              if (s.ContainsKey("ppid"))
              {
                  ok = s.TryGetValue("ppid", out publicPlayerId);
@@ -469,7 +463,7 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
                  continue;
              }
 
-             /// perform time is optional
+             // perform time is optional
              if (s.ContainsKey("pt"))
              {
                  ok = s.TryGetValue("pt", out performTimeStr);
@@ -503,7 +497,7 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
                  }
              }
 
-             /// app data
+             // app data
              if (s.ContainsKey("d"))
                 ok = s.TryGetValue("d", out appData);
 
@@ -558,11 +552,10 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
 		}
 		
 		string raw = request.text;
-		string messageStr = null;
 		
 		object o;
-		Dictionary<string, object> str = Json.Deserialize(raw) as Dictionary<string, object>;
-		bool ok = str.TryGetValue("request_ignored", out o);
+		Dictionary<string, object> response = Json.Deserialize(raw) as Dictionary<string, object>;
+		bool ok = response.TryGetValue("request_ignored", out o);
 
 		if (!ok)
 		{
@@ -570,9 +563,7 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
 			return null;
 		}
 
-		messageStr = (string)o;
-		
-		return messageStr;
+		return (string)o;
 	}
 }
 
@@ -690,7 +681,7 @@ public class SelsarenScoresRequestFilter
     public float?    maxScore;
 
     /// <summary>
-    /// Whether only global topscores are searched. If true the receiving scores are from topscores list. If false the scores are from palyers score list.
+    /// Whether only global topscores are searched. If true the receiving scores are from topscores list. If false the scores are from players score list.
     /// </summary>
     public bool searchGlobalTopScoresOnly;
 
