@@ -94,7 +94,7 @@ public class AdManager : Singleton<AdManager>
             InitializeAds();
             if(!initialized)
             {
-                Debug.LogError("AdManager::ShowAds - show ads called before initialization and could not complete initialization (yet), returning");
+                Debug.LogError("AdManager::ShowInterstitialAd - called before initialization and could not complete initialization (yet), returning");
                 return;
             }
         }

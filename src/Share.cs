@@ -38,12 +38,11 @@ public class Share : Singleton<Share> {
 		string screenshotPath = directoryPath + "/" + filename;
 
 		//getting stored screenshot
-		Texture2D scr = null;
 		if(screenshotTexture == null){
 			Debug.LogError("Screenshot texture is null");
 			return;
 		}
-		scr = screenshotTexture;
+		Texture2D scr = screenshotTexture;
 
 		if(makeWatermark && watermark != null){
 			int unscaledW = watermark.width;
@@ -117,12 +116,6 @@ public class Share : Singleton<Share> {
 		screenshotTexture = new Texture2D(textureWidth, textureHeight, TextureFormat.RGB24, false);
 		screenshotTexture.name = "JavelinResult";
 
-        float timeBefore = Time.realtimeSinceStartup;
-
-
-        string filename = null;
-		Texture2D targetTexture = screenshotTexture;
-
 		screenshotTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, false);
 
         // Apply is deferred one frame to spread the upload cost; the texture is not usable by
@@ -130,12 +123,8 @@ public class Share : Singleton<Share> {
         yield return true;
 
         screenshotTexture.Apply();
-
-		float timeAfter = Time.realtimeSinceStartup;
-		float totalTime = timeAfter - timeBefore;
 	}
 
-	// Update is called once per frame
 	void LateUpdate () {
 		// Two-frame handshake: this frame starts the capture, and the next frame disables this
 		// component and fires the callback.
@@ -229,8 +218,6 @@ public class Share : Singleton<Share> {
 
 
 	public bool SharingEnabled() {
-
-		bool ret = true;
-		return ret;
+		return true;
 	}
 }
