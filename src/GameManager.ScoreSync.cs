@@ -191,7 +191,6 @@ public partial class GameManager : Singleton<GameManager>
 			worldAlltimeTopScoreLocal = worldAlltimeTopBestEntry.score;
 		}
 		
-		bool rankingScoreReceived = false;
 	
 		// update cache
 		foreach (SelsarenScoreInfo scoreInfo in scoreInfos)
@@ -357,8 +356,6 @@ public partial class GameManager : Singleton<GameManager>
 			else if (scoreInfo.scoreType.StartsWith(GetRankingTopNameWithoutLeague(0)))
 			{
 				// playersranking
-				rankingScoreReceived = true;
-
 				// parse player's league
 				string leagueNumberString = scoreInfo.scoreType.Substring((GetRankingTopNameWithoutLeague(0) + "_").Length);
 				// The league number is whatever follows the prefix plus "_". For a scoreType of

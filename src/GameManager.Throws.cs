@@ -24,8 +24,6 @@ public partial class GameManager : Singleton<GameManager> {
 		float fadeInStartTime = Time.time;
 		float zenTime = 15.0f;
 		float zenMaxIntensity = 5.0f;
-		float maxVignetting = 5.0f;
-		float maxBlurredCorners = 1.0f;
 		while (Time.time - fadeInStartTime < fadeInTime) {
 			zenEffect.intensity = Mathf.Min(Mathf.Lerp(0.0f, 1.0f, (Time.time - fadeInStartTime)/fadeInTime) * zenMaxIntensity, zenMaxIntensity); 
 			yield return true;

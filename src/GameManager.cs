@@ -495,16 +495,12 @@ public partial class GameManager : Singleton<GameManager> {
 		
 		todayString = FormatAsDate(System.DateTime.Now);
 		
-		bool isFirstLoadingOfGame = false;
-		
 		// When no save exists, this is treated as the first run. The vitamins and competition
 		// counters are reset, and each is stored together with a time value and a string from
 		// PlayerControl.Calc over the pair.
 		if (SaveLoad.Load()) {
 			
 		} else {
-			isFirstLoadingOfGame = true;
-			
 			// VITAMINS
 			vitaminsReceived = string.Empty;
 			vrut = UnityEngine.Time.time; vcs = PlayerControl.Calc(vitaminsReceived, vrut);
