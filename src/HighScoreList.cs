@@ -301,7 +301,7 @@ public class HighScoreList {
 	}
 	
 	public int? GetWouldBeIndex(float score) {
-		int? rank = 0;
+		int? rank;
 		for (rank = 0; rank < entries.Count; rank++) {
 			if (entries[rank.Value].score < score) {
 				return rank;

@@ -499,7 +499,7 @@ public class SelsarenScoresFetchRequest : SelsarenScoresRequest
 
              // app data
              if (s.ContainsKey("d"))
-                ok = s.TryGetValue("d", out appData);
+                s.TryGetValue("d", out appData);
 
              SelsarenScoreInfo scoreInfo = new SelsarenScoreInfo();
              scoreInfo.scoreType = scoreType;

@@ -192,8 +192,8 @@ public class Share : Singleton<Share> {
         Color[] rpixels = result.GetPixels(0);
         // Simplifies to 1/target size, the UV step per destination pixel, e.g. 0.01 for a 100 px
         // target.
-        float incX = (1.0f / (float)source.width) * ((float)source.width / targetWidth);
-        float incY = (1.0f / (float)source.height) * ((float)source.height / targetHeight);
+        float incX = (1.0f / source.width) * ((float)source.width / targetWidth);
+        float incY = (1.0f / source.height) * ((float)source.height / targetHeight);
         for (int px = 0; px < rpixels.Length; px++)
         {
             // Row and column come from the flat pixel index; px / targetWidth is integer division,
