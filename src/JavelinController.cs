@@ -86,7 +86,7 @@ public class JavelinController : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = false;
+		bool wobbleCycleRestarted = false;
 		if (activeWobblingAnimator != null)
 		{
 			AnimatorStateInfo currentAnimatorStateInfo = activeWobblingAnimator.GetCurrentAnimatorStateInfo(0);
@@ -102,28 +102,28 @@ public class JavelinController : MonoBehaviour
 				activeWobblingAnimator.speed *= -1f;
 				wobbleAnimationYScale *= -1f;
 				activeVisualization.transform.localScale = new Vector3(1f, wobbleAnimationYScale, 1f);
-				flag = true;
+				wobbleCycleRestarted = true;
 			}
 		}
 		// While a wobble clip is mid-cycle, visualization switching is deferred until the clip
 		// returns to its start, so swaps never cut a half-played wobble.
-		if (activeWobblingAnimator != null && !flag)
+		if (activeWobblingAnimator != null && !wobbleCycleRestarted)
 		{
 			return;
 		}
-		bool flag2 = false;
+		bool wobblingVisualizationChosen = false;
 		// The first limit that drag exceeds wins, so the limits should be ordered from highest to
 		// lowest; wobblingVisualizations must be at least as long as this array.
 		for (int i = 0; i < wobblingVisualizationDragLimits.Length; i++)
 		{
-			if (!(base.rigidbody2D.drag > wobblingVisualizationDragLimits[i]))
+			if (!(rigidbody2D.drag > wobblingVisualizationDragLimits[i]))
 			{
 				continue;
 			}
 			Animator animator = wobblingVisualizations[i];
 			if (animator == activeWobblingAnimator)
 			{
-				flag2 = true;
+				wobblingVisualizationChosen = true;
 				break;
 			}
 			activeVisualization.SetActive(false);
@@ -131,7 +131,7 @@ public class JavelinController : MonoBehaviour
 			activeWobblingAnimator = animator;
 			activeVisualization.SetActive(true);
 			activeVisualization.transform.localScale = new Vector3(1f, wobbleAnimationYScale, 1f);
-			flag2 = true;
+			wobblingVisualizationChosen = true;
 			if (!audio.isPlaying)
 			{
 				audio.clip = STools.RandomSelect(wobblingSounds);
@@ -140,10 +140,10 @@ public class JavelinController : MonoBehaviour
 			}
 			// Volume scales with drag times speed and is capped at 0.3; e.g. drag 0.1 at speed 5
 			// gives 0.15.
-			audio.volume = Mathf.Min(0.3f * base.rigidbody2D.drag * base.rigidbody2D.velocity.magnitude, 0.3f);
+			audio.volume = Mathf.Min(0.3f * rigidbody2D.drag * rigidbody2D.velocity.magnitude, 0.3f);
 			break;
 		}
-		if (!flag2 && activeWobblingAnimator != null)
+		if (!wobblingVisualizationChosen && activeWobblingAnimator != null)
 		{
 			activeVisualization.SetActive(false);
 			staticVisualization.SetActive(true);
@@ -164,34 +164,33 @@ public class JavelinController : MonoBehaviour
 		{
 			throwAimError = 0f;
 		}
-		Vector2 normalized = base.rigidbody2D.velocity;
-		normalized = normalized.normalized;
+		Vector2 noseDirection = rigidbody2D.velocity.normalized;
 		// Negative error tilts the nose fully, positive error only by 1/2.5 of it, so the two
 		// directions behave unequally.
 		if (throwAimError < 0f)
 		{
-			normalized.y -= throwAimError;
+			noseDirection.y -= throwAimError;
 		}
 		else
 		{
-			normalized.y -= throwAimError / 2.5f;
+			noseDirection.y -= throwAimError / 2.5f;
 		}
-		Quaternion rotation = Quaternion.LookRotation(normalized, Vector3.up);
+		Quaternion rotation = Quaternion.LookRotation(noseDirection, Vector3.up);
 		// Zeroes the y component of the quaternion so the rotation stays in the 2D plane.
 		rotation.y = 0f;
-		base.transform.rotation = rotation;
-		Vector2 direction = base.transform.TransformDirection(Vector3.right);
-		float num = Vector2.Angle(direction, base.rigidbody2D.velocity);
-		float num2 = ((throwAimError > 0f) ? 1f : (-1f));
+		transform.rotation = rotation;
+		Vector2 direction = transform.TransformDirection(Vector3.right);
+		float angleToVelocity = Vector2.Angle(direction, rigidbody2D.velocity);
+		float errorSign = throwAimError > 0f ? 1f : -1f;
 		// Pushes vertically in proportion to the angle between nose and velocity times speed; the
 		// sign follows the error, and zero error still counts as negative but gives zero angle.
-		Vector2 force = new Vector2(0f, -0.01f) * num * base.rigidbody2D.velocity.magnitude * num2;
-		base.rigidbody2D.AddForce(force);
-		base.rigidbody2D.drag = Mathf.Abs(throwAimError) * 0.15f * errorDragAddFactor;
-		float num3 = 4f * base.rigidbody2D.drag * (base.rigidbody2D.velocity.magnitude / 20f);
+		Vector2 force = new Vector2(0f, -0.01f) * angleToVelocity * rigidbody2D.velocity.magnitude * errorSign;
+		rigidbody2D.AddForce(force);
+		rigidbody2D.drag = Mathf.Abs(throwAimError) * 0.15f * errorDragAddFactor;
+		float problemChance = 4f * rigidbody2D.drag * (rigidbody2D.velocity.magnitude / 20f);
 		// Chance of a problem particle per step is 4 * drag * speed / 20; e.g. drag 0.15 at speed
 		// 20 gives 0.6. The first 0.15 s after launch emit none.
-		if (base.rigidbody2D.drag > 0.005f && Time.time - initPhysicsTime > 0.15f && Random.Range(0f, 1f) < num3)
+		if (rigidbody2D.drag > 0.005f && Time.time - initPhysicsTime > 0.15f && Random.Range(0f, 1f) < problemChance)
 		{
 			problemParticleSystem.particleSystem.Emit(1);
 		}
@@ -202,15 +201,14 @@ public class JavelinController : MonoBehaviour
 			// Moves back along the velocity until the lower end sits on y = 0, so the landing spot
 			// does not depend on how far the last step overshot. Dividing by velocity.y assumes
 			// the javelin is moving vertically at landing.
-			Transform transform = ((tip.position.y <= tail.position.y) ? tip : tail);
-			base.transform.position -= (Vector3)base.rigidbody2D.velocity * (transform.position.y / base.rigidbody2D.velocity.y);
-			base.rigidbody2D.isKinematic = true;
+			Transform lowerEnd = (tip.position.y <= tail.position.y) ? tip : tail;
+			transform.position -= (Vector3)rigidbody2D.velocity * (lowerEnd.position.y / rigidbody2D.velocity.y);
+			rigidbody2D.isKinematic = true;
 			// The score must be updated before it is read below for the analytics event, the
 			// checksum and the player callback.
 			Singleton<Score>.Instance.UpdateScore();
 			flying = false;
-			int num4 = Random.Range(0, thudSounds.Length);
-			AudioSource.PlayClipAtPoint(thudSounds[num4], base.transform.position);
+			AudioSource.PlayClipAtPoint(STools.RandomSelect(thudSounds), transform.position);
 			tailParticleSystem.particleSystem.Stop();
 			float score = Singleton<Score>.Instance.score;
 			GA.API.Design.NewEvent("Throw:Landed", score);
@@ -221,7 +219,7 @@ public class JavelinController : MonoBehaviour
 			throwAimError = 0f;
 			// Drag is reset so Update switches back to the static visualization and stops the
 			// wobble sound.
-			base.rigidbody2D.drag = 0f;
+			rigidbody2D.drag = 0f;
 			Singleton<GameManager>.Instance.player.OnJavelinLanded(score);
 			if (Singleton<GameManager>.Instance.IsHelpOn())
 			{
@@ -235,11 +233,9 @@ public class JavelinController : MonoBehaviour
 		}
 		if (Time.time - lastPrintSpeedTime > 1f && Time.deltaTime > 0f)
 		{
-			Vector2 lhs = (Vector2)base.transform.position - lastPosition;
-			float num5 = lhs.magnitude / Time.deltaTime;
 			lastPrintSpeedTime = Time.time;
 		}
-		lastPosition = base.transform.position;
+		lastPosition = transform.position;
 	}
 
 	/// <summary>
@@ -260,7 +256,7 @@ public class JavelinController : MonoBehaviour
 
 	private void OnEnable()
 	{
-		lastPosition = base.transform.position;
+		lastPosition = transform.position;
 	}
 
 	/// <summary>
@@ -269,12 +265,8 @@ public class JavelinController : MonoBehaviour
 	public void InitPhysics()
 	{
 		initPhysicsTime = Time.time;
-		base.rigidbody2D.gravityScale = 1f;
+		rigidbody2D.gravityScale = 1f;
 		flying = true;
 		tailParticleSystem.SetActive(true);
-	}
-
-	public JavelinController()
-	{
 	}
 }
