@@ -13,8 +13,8 @@ public class CameraFollow : MonoBehaviour
     Transform trackedObject;
     public float xMargin = 1f;      // Distance in the x axis the player can move before the camera follows.
     public float yMargin = 1f;      // Distance in the y axis the player can move before the camera follows.
-    public float xSmooth = 8f;      // How smoothly the camera catches up with it's target movement in the x axis.
-    public float ySmooth = 8f;      // How smoothly the camera catches up with it's target movement in the y axis.
+    public float xSmooth = 8f;      // How smoothly the camera catches up with its target movement in the x axis.
+    public float ySmooth = 8f;      // How smoothly the camera catches up with its target movement in the y axis.
     
     void Start()
     {

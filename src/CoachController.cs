@@ -154,9 +154,6 @@ public class CoachController : Singleton<CoachController>
 			yield break;
 		}
 
-		// continue with destition bulding
-		int throwNumber = GameManager.Instance.GetThrowNumber();
-
         // Welcome messages
         if (GameManager.Instance.gameStartCount == 0 && GameManager.Instance.GetThrowNumber() == 0)
         {

@@ -19,9 +19,9 @@ public class DirectionPointerColorController : MonoBehaviour {
 
         // Colour stays white up to about 13.3 degrees away from the 45-degree direction and
         // becomes fully red at 43.3 degrees; at 30 degrees the blend is 25/45, about 0.56.
-        float degreeVar = Mathf.Max(0, (0 - 20 + 1.5f * angle) / 45);
+        float redBlend = Mathf.Max(0, (1.5f * angle - 20) / 45);
 
-        this.renderer.color = Color.Lerp(Color.white, Color.red, degreeVar);
+        this.renderer.color = Color.Lerp(Color.white, Color.red, redBlend);
 
 	}
 }

@@ -16,7 +16,7 @@ public class FollowPlayer : MonoBehaviour
 
     void Update()
     {
-        // The character's position is the player... plus the offset.
+        // This object's position is the player's plus the offset.
         transform.position = player.position + offset;
     }
 }

@@ -19,7 +19,7 @@ public class PlayerControl : Singleton<PlayerControl> {
     // Gets the transform for ground check (defined in a child object)
     Transform groundCheck;
 
-    // If the robot is grounded (If groundCheck touches anything in Linecast)
+    // If the thrower is grounded (If groundCheck touches anything in Linecast)
     bool grounded = false;
     Vector3 groundedPosition;
     float groundedTime;
@@ -220,7 +220,7 @@ public class PlayerControl : Singleton<PlayerControl> {
     }
 
     /// <summary>
-    /// NoShoes hides all three shoe sprites and uses the neutral run factor. An unknown type keeps
+    /// None hides all three shoe sprites and uses the neutral run factor. An unknown type keeps
     /// the sprites visible and leaves the previous factor and colour in place.
     /// </summary>
     public void SetShoes(GameManager.ShoeType shoeType) {

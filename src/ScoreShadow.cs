@@ -4,10 +4,8 @@ public class ScoreShadow : MonoBehaviour {
 	public GameObject guiCopy;
 
 	void Awake() {
-		Vector3 pos = transform.position;
 		// Placed just below the copied text and 1 unit nearer on z, so it draws as a drop shadow.
-		pos = new Vector3(guiCopy.transform.position.x, guiCopy.transform.position.y - 0.005f, guiCopy.transform.position.z - 1.0f);
-		transform.position = pos;
+		transform.position = new Vector3(guiCopy.transform.position.x, guiCopy.transform.position.y - 0.005f, guiCopy.transform.position.z - 1.0f);
 	}
 
 	void Update() {

@@ -38,7 +38,6 @@ public class SuperSkillParticleController : MonoBehaviour
 				for (int i = 0; i < particleSystem.particleCount; i++) {
 
 						ParticleSystem.Particle p = particles [i];
-						float distance = player.transform.position.x - p.position.x;
 
 						// Particles outside a 0.5-unit band around the player accelerate toward
 						// it, up to ±25 x velocity; inside the band they slow by 1.1 each frame.

@@ -75,8 +75,8 @@ public class TouchScreenGestureReader : MonoBehaviour {
 	public static float PixelsToMillimeters {
 		get {
 			if (pixelsToMillimeters == 0) {
-				// Millimetres per pixel, despite the name. At 219 dpi: 25.4 / 219 ≈ 0.116 mm per
-				// pixel.
+				// Millimetres per pixel: multiplying a pixel distance by it gives millimetres. At
+				// 219 dpi: 25.4 / 219 ≈ 0.116 mm per pixel.
 				pixelsToMillimeters = 25.4f / DPI;
 			}
 			return pixelsToMillimeters;
@@ -216,7 +216,6 @@ public class TouchScreenGestureReader : MonoBehaviour {
 		GestureInfo gestureInfo = activeGestures[touch.fingerId];
 		gestureInfo.AddTouch(touch);
 
-		float timeDelta = gestureInfo.GetTotalDeltaTime();
 		Vector2 positionDelta = gestureInfo.GetTotalDeltaPosition();
 		float positionDeltaMagnitude = positionDelta.magnitude;
 
