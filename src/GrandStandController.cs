@@ -141,8 +141,7 @@ public class GrandStandController : MonoBehaviour {
 	}
 	
 	private int RandomizeAmountOfSpectators () {
-		int spectatorCount = UnityEngine.Random.Range(minSpectators, maxSpectators);
-		return spectatorCount;
+		return UnityEngine.Random.Range(minSpectators, maxSpectators);
 	}
 	
 	private void UpdateSpectators () {
