@@ -27,21 +27,21 @@ public class LanguageSelectionEntry : MonoBehaviour
 			languageFlagRenderer.sprite = countryFlagSprite;
 		}
 		this.languageText.text = languageText;
-		base.gameObject.name = "LanguageEntry-" + languageCode;
+		gameObject.name = "LanguageEntry-" + languageCode;
 		// Labels longer than 8 characters get a fixed 2.5 scale to fit the button.
 		if (languageText.Length > 8)
 		{
 			this.languageText.scale = new Vector3(2.5f, 2.5f, 3f);
 		}
-		tk2dUIItem component = base.gameObject.GetComponent<tk2dUIItem>();
+		tk2dUIItem button = gameObject.GetComponent<tk2dUIItem>();
 		// Each call adds another click handler, so calling this twice on one entry sets the
 		// language twice per click.
-		component.OnClick += ButtonClicked;
+		button.OnClick += ButtonClicked;
 	}
 
 	public void ButtonClicked()
 	{
-		if (!(langWindowController == null))
+		if (langWindowController != null)
 		{
 			langWindowController.SetLanguage(languageCode);
 		}

@@ -15,7 +15,7 @@ public class MenuCountrySelectionList : MonoBehaviour
 	{
 		if (scrollableArea == null)
 		{
-			UnityEngine.Debug.LogError("Scrollable area not set.");
+			Debug.LogError("Scrollable area not set.");
 		}
 	}
 
@@ -27,51 +27,50 @@ public class MenuCountrySelectionList : MonoBehaviour
 	{
 		foreach (CountrySelectionEntry entry in entries)
 		{
-			Object.Destroy(entry.gameObject);
+			Destroy(entry.gameObject);
 		}
 		entries.Clear();
-		string[] array = (string[])CountryArrays.Abbreviations.Clone();
-		System.Array.Sort(array);
-		float num = 1.25f * scale;
-		float num2 = 2f;
-		int num3 = 0;
-		float num4 = num2;
+		string[] sortedCodes = (string[])CountryArrays.Abbreviations.Clone();
+		System.Array.Sort(sortedCodes);
+		float halfRowHeight = 1.25f * scale;
+		float rowStartX = 2f;
+		int entryCount = 0;
+		float x = rowStartX;
 		// Entries move right by 2.5 * scale and wrap to a new row once X passes 25; each wrap adds
 		// one row height to the scroll length.
-		float num5 = -1f * num;
-		float num6 = 25f;
-		float num7 = 2.5f * scale;
-		float num8 = 3f * scale;
-		float num9 = 0f;
-		string[] array2 = array;
-		foreach (string text in array2)
+		float y = -1f * halfRowHeight;
+		float maxX = 25f;
+		float columnSpacing = 2.5f * scale;
+		float rowSpacing = 3f * scale;
+		float contentLength = 0f;
+		foreach (string countryCode in sortedCodes)
 		{
-			if (!(Singleton<GameManager>.Instance.GetCountryFlagSprite(text) == null))
+			if (Singleton<GameManager>.Instance.GetCountryFlagSprite(countryCode) != null)
 			{
-				CountrySelectionEntry countrySelectionEntry = Object.Instantiate(entryPrefab) as CountrySelectionEntry;
-				countrySelectionEntry.SetCountryCode(text);
-				countrySelectionEntry.gameObject.name = "CountryEntry-" + text;
-				countrySelectionEntry.transform.parent = base.transform;
+				CountrySelectionEntry countrySelectionEntry = Instantiate(entryPrefab) as CountrySelectionEntry;
+				countrySelectionEntry.SetCountryCode(countryCode);
+				countrySelectionEntry.gameObject.name = "CountryEntry-" + countryCode;
+				countrySelectionEntry.transform.parent = transform;
 				// Negative X scale mirrors each entry horizontally.
-				countrySelectionEntry.transform.localScale = new Vector3(0f - scale, scale, scale);
-				if (num3 > 0)
+				countrySelectionEntry.transform.localScale = new Vector3(-scale, scale, scale);
+				if (entryCount > 0)
 				{
-					num4 += num7;
+					x += columnSpacing;
 				}
-				if (num4 > num6)
+				if (x > maxX)
 				{
-					num4 = num2;
-					num5 -= num8;
-					num9 += num8;
+					x = rowStartX;
+					y -= rowSpacing;
+					contentLength += rowSpacing;
 				}
-				countrySelectionEntry.transform.localPosition = new Vector3(num4, num5, 1f);
+				countrySelectionEntry.transform.localPosition = new Vector3(x, y, 1f);
 				entries.Add(countrySelectionEntry);
-				num3++;
+				entryCount++;
 			}
 		}
 		if (scrollableArea != null)
 		{
-			scrollableArea.ContentLength = num9 + base.transform.localPosition.y;
+			scrollableArea.ContentLength = contentLength + transform.localPosition.y;
 			scrollableArea.Value = 0f;
 		}
 	}

@@ -91,8 +91,8 @@ public class MenuHighScoreList : MonoBehaviour
 			entry.SetName(playerName, playerNameExtra, isFriend);
 			entry.SetCountry(countryCode);
 			entry.SetScore($"{listEntry.score:0.00}", isFriend);
-			entry.transform.parent = base.transform;
-			entry.transform.localPosition = new Vector3(0.6f, (float)(-i) * entryYSpacing, 0f);
+			entry.transform.parent = transform;
+			entry.transform.localPosition = new Vector3(0.6f, -i * entryYSpacing, 0f);
 			entries.Add(entry);
 			contentLength += entryYSpacing;
 			// The first 31 rows are built in one frame, then a 0.51 s pause follows; after that
@@ -101,7 +101,7 @@ public class MenuHighScoreList : MonoBehaviour
 			{
 				if (scrollableArea != null)
 				{
-					scrollableArea.ContentLength = contentLength + base.transform.localPosition.y;
+					scrollableArea.ContentLength = contentLength + transform.localPosition.y;
 				}
 				yield return new WaitForSeconds(0.51f);
 			}
@@ -115,7 +115,7 @@ public class MenuHighScoreList : MonoBehaviour
 		{
 			float oldPosition = scrollableArea.Value;
 			float oldLength = scrollableArea.ContentLength;
-			scrollableArea.ContentLength = contentLength + base.transform.localPosition.y;
+			scrollableArea.ContentLength = contentLength + transform.localPosition.y;
 			// Keeps the scroll position at the same absolute offset when the content grows while
 			// rows are added.
 			scrollableArea.Value = oldPosition * oldLength / scrollableArea.ContentLength;
