@@ -98,7 +98,6 @@ public class CompetitionResultWindowController : WindowController
 	public void SetHighscoreList()
     {
         GameManager gm = GameManager.Instance;
-        float score = Score.Instance.score;
 
 		// The only list type, so the competition top is always shown.
 		if(shownHighscoreList == HighScoreListType.CompetitionTop)

@@ -40,11 +40,6 @@ public class CountrySelectionWindowController : WindowController
     public MenuCountrySelectionList countrySelectionList;
     public Collider scrollAreaCollider;
 
-    private void OnEnable()
-    {
-        GameManager gm = Singleton<GameManager>.Instance;
-    }
-
     void Update()
     {
         if (Input.GetKeyDown(KeyCode.Space) || Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.Escape))

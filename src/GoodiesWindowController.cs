@@ -311,7 +311,7 @@ public class GoodiesWindowController : WindowController
     {
         this.cameFromCompetitionWindow = false;
         this.StartCoroutine(this.ShowGoodiesMenuRoutine(GoodiesWindowController.GoodieWindowMode.Vitamins));
-        GA.API.Design.NewEvent("Goodies:ShowVitaminsMenu", (float)Singleton<GameManager>.Instance.gameStartCount);
+        GA.API.Design.NewEvent("Goodies:ShowVitaminsMenu", Singleton<GameManager>.Instance.gameStartCount);
     }
 
     /// <summary>
@@ -322,7 +322,7 @@ public class GoodiesWindowController : WindowController
     {
         this.cameFromCompetitionWindow = true;
         this.StartCoroutine(this.ShowGoodiesMenuRoutine(GoodiesWindowController.GoodieWindowMode.Vitamins));
-        GA.API.Design.NewEvent("Goodies:ShowVitaminsViaCompetitions", (float)Singleton<GameManager>.Instance.gameStartCount);
+        GA.API.Design.NewEvent("Goodies:ShowVitaminsViaCompetitions", Singleton<GameManager>.Instance.gameStartCount);
     }
 
     private void ShowBasicThrowerMenu()
@@ -391,11 +391,11 @@ public class GoodiesWindowController : WindowController
     /// </summary>
     private IEnumerator ShowGoodiesMenuRoutine(GoodiesWindowController.GoodieWindowMode newMode)
     {
-        Vector3 moveTargetPosition = base.transform.localPosition;
+        Vector3 moveTargetPosition = this.transform.localPosition;
         moveTargetPosition.y += 21f;
         // The slide runs as its own coroutine, so this routine keeps running while the window is
         // moving.
-        base.StartCoroutine(this.MoveWindow(base.transform.localPosition, moveTargetPosition, true, this.moveAnimationTime * 0.66f, true));
+        this.StartCoroutine(this.MoveWindow(this.transform.localPosition, moveTargetPosition, true, this.moveAnimationTime * 0.66f, true));
         // The wait is 0.67 of the move time, slightly longer than the 0.66 used for the slide, so
         // the content swap happens only after the outgoing slide has finished.
         yield return new WaitForSeconds(this.moveAnimationTime * 0.67f);
@@ -484,12 +484,12 @@ public class GoodiesWindowController : WindowController
         }
         // The return slide starts from wherever the window is now, not from the saved start
         // position.
-        base.StartCoroutine(this.MoveWindow(base.transform.localPosition, this.activatedTargetPosition, true, this.moveAnimationTime * 0.66f, true));
+        this.StartCoroutine(this.MoveWindow(this.transform.localPosition, this.activatedTargetPosition, true, this.moveAnimationTime * 0.66f, true));
     }
 
     private void ActivateRage()
     {
-        GA.API.Design.NewEvent("Goodies:Activate:Rage", (float)Singleton<GameManager>.Instance.gameStartCount);
+        GA.API.Design.NewEvent("Goodies:Activate:Rage", Singleton<GameManager>.Instance.gameStartCount);
         Singleton<GameManager>.Instance.isRageGoodieEnabled = true;
         this.ShowMentalGoodiesMenu();
         SaveLoad.Save();
@@ -497,7 +497,7 @@ public class GoodiesWindowController : WindowController
 
     private void ActivateZen()
     {
-        GA.API.Design.NewEvent("Goodies:Activate:Zen", (float)Singleton<GameManager>.Instance.gameStartCount);
+        GA.API.Design.NewEvent("Goodies:Activate:Zen", Singleton<GameManager>.Instance.gameStartCount);
         Singleton<GameManager>.Instance.isZenGoodieEnabled = true;
         this.ShowMentalGoodiesMenu();
         SaveLoad.Save();
@@ -534,7 +534,7 @@ public class GoodiesWindowController : WindowController
     /// </summary>
     private void ActivateGrandStand()
     {
-        GA.API.Design.NewEvent("Goodies:Activate:GrandStand", (float)Singleton<GameManager>.Instance.gameStartCount);
+        GA.API.Design.NewEvent("Goodies:Activate:GrandStand", Singleton<GameManager>.Instance.gameStartCount);
         Singleton<GameManager>.Instance.isGrandStandGoodieEnabled = true;
         this.ShowMentalGoodiesMenu();
         SaveLoad.Save();
@@ -543,7 +543,7 @@ public class GoodiesWindowController : WindowController
 
     private void DisableGrandStand()
     {
-        GA.API.Design.NewEvent("Goodies:Disable:GrandStand", (float)Singleton<GameManager>.Instance.gameStartCount);
+        GA.API.Design.NewEvent("Goodies:Disable:GrandStand", Singleton<GameManager>.Instance.gameStartCount);
         Singleton<GameManager>.Instance.isGrandStandGoodieEnabled = false;
         this.ShowMentalGoodiesMenu();
         SaveLoad.Save();
@@ -558,7 +558,7 @@ public class GoodiesWindowController : WindowController
     {
         // The enum name is added to the event id, so renaming a JavelinType value changes the
         // analytics event name.
-        GA.API.Design.NewEvent("Goodies:Activate:" + newJavelinType, (float)Singleton<GameManager>.Instance.gameStartCount);
+        GA.API.Design.NewEvent("Goodies:Activate:" + newJavelinType, Singleton<GameManager>.Instance.gameStartCount);
         Singleton<GameManager>.Instance.currentJavelinType = newJavelinType;
         Singleton<GameManager>.Instance.player.SetJavelin(newJavelinType);
         this.ShowJavelinsMenu();
@@ -591,7 +591,7 @@ public class GoodiesWindowController : WindowController
     /// </summary>
     private void SetThrower(GameManager.ThrowerType newThrowerType)
     {
-        GA.API.Design.NewEvent("Goodies:Activate:" + newThrowerType, (float)Singleton<GameManager>.Instance.gameStartCount);
+        GA.API.Design.NewEvent("Goodies:Activate:" + newThrowerType, Singleton<GameManager>.Instance.gameStartCount);
         Singleton<GameManager>.Instance.currentThrowerType = newThrowerType;
         Singleton<GameManager>.Instance.SetPlayer();
         this.ShowPlayerGoodiesMenu();
@@ -619,7 +619,7 @@ public class GoodiesWindowController : WindowController
     /// </summary>
     private void SetShoes(GameManager.ShoeType newShoeType)
     {
-        GA.API.Design.NewEvent("Goodies:Activate:" + newShoeType, (float)Singleton<GameManager>.Instance.gameStartCount);
+        GA.API.Design.NewEvent("Goodies:Activate:" + newShoeType, Singleton<GameManager>.Instance.gameStartCount);
         Singleton<GameManager>.Instance.currentShoeType = newShoeType;
         Singleton<GameManager>.Instance.player.SetShoes(newShoeType);
         this.ShowShoesMenu();

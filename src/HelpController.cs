@@ -60,7 +60,6 @@ public class HelpController : MonoBehaviour {
 		GameObject helpHand = Instantiate(helpHandPrefab) as GameObject;
 		helpHand.transform.parent = transform;
 		helpHand.transform.position = helpText.transform.position + new Vector3(0,-5f,0);
-		Vector3 helpHandOrigPos = helpHand.transform.position;
 		
 		float lastSwipeTime = 0;
 		float lastSwipeLength = 0;
@@ -81,10 +80,10 @@ public class HelpController : MonoBehaviour {
 				}
 				
 				if (handButtonNum == 0) {
-					iTween.MoveTo(helpHand, leftStepButton.transform.position-new Vector3(0,0,0), lastSwipeLength);
+					iTween.MoveTo(helpHand, leftStepButton.transform.position, lastSwipeLength);
 					handButtonNum = 1;
 				} else {
-					iTween.MoveTo(helpHand, rightStepButton.transform.position-new Vector3(0,0,0), lastSwipeLength);
+					iTween.MoveTo(helpHand, rightStepButton.transform.position, lastSwipeLength);
 					handButtonNum = 0;
 				}
 			}
@@ -104,7 +103,6 @@ public class HelpController : MonoBehaviour {
 		
 		
 		gm.player.GetJavelin().directionPointer.SetActive(false);
-		float timeDisableDirectionPointer = Time.time;
 
 		bool lineVisualizationsEnabled = false;
 		int buttonNum = 0;

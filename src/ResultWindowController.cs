@@ -456,7 +456,6 @@ public class ResultWindowController : WindowController
 				currentWorldTopRank = gameManager.WorldDailyTop.GetBestRank(gameManager.PlayerId);
 			}
 			bool worldTopEntered = false;
-			bool existingTopUsed = false;
 			if (gameManager.CountryDailyTop != null)
 			{
 				int? countryTopRank = gameManager.CountryDailyTop.GetBestRank(gameManager.PlayerId);
@@ -521,17 +520,14 @@ public class ResultWindowController : WindowController
 				{
 					worldTopGoldenText.text = STools.GetTextValue("Result_Entered world top at N. rank!", currentWorldTopRank.Value + 1);
 					worldTopGoldenText.gameObject.SetActive(true);
-					existingTopUsed = true;
 				}
 				else if (previousWorldTopRank != null && currentWorldTopRank != null && previousWorldTopRank > currentWorldTopRank)
 				{
 					worldTopGoldenText.text = STools.GetTextValue("Result_Advanced in world top to N. rank!", currentWorldTopRank.Value + 1);
 					worldTopGoldenText.gameObject.SetActive(true);
-					existingTopUsed = true;
 				}
 				else
 				{
-					existingTopUsed = true;
 					if (previousWorldTopScore != null && score > previousWorldTopScore)
 					{
 						worldTopGoldenText.text = STools.GetTextValue("Result_Best world top throw +X m!!", string.Format("{0:0.00}", (score - previousWorldTopScore.Value)));
@@ -732,7 +728,7 @@ public class ResultWindowController : WindowController
 	public void ShowVideo()
 	{
 		StopRecording();
-		GA.API.Design.NewEvent("Video:Play", (float)GameManager.Instance.gameStartCount);
+		GA.API.Design.NewEvent("Video:Play", GameManager.Instance.gameStartCount);
 		Everyplay.PlayLastRecording();
 	}
 

@@ -172,9 +172,6 @@ public class ScaleTextsToFit : MonoBehaviour {
 		
 		foreach (int idx in newDirtyTexts) {
 			tk2dTextMesh text = texts[idx];
-			float width = (text.renderer.bounds.extents.x * 2);
-			float height = (text.renderer.bounds.extents.y * 2);
-			
 			// Recording the text here keeps HandleChanges from marking it dirty again until the
 			// string changes.
 			knownTexts[idx] = text.text;

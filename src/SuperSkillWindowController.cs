@@ -114,21 +114,14 @@ public class SuperSkillWindowController : WindowController {
     {
         string bodyText = STools.GetTextValue("Superskill Info_description");
         GameManager gm = Singleton<GameManager>.Instance;
-        bool rowAdded = false;
 
         bodyText += STools.GetTextValue("Superskill Info_Alltime best X.", Mathf.RoundToInt(gm.player.alltimeBestResult).ToString("+0;-0"));
-        rowAdded = true;
-
-        if (rowAdded) bodyText += " ";
+        bodyText += " ";
         bodyText += STools.GetTextValue("Superskill Info_This week X.", Mathf.RoundToInt(gm.player.GetWeeklySuperSkill()).ToString("+0;-0"));
-        rowAdded = true;
-
-        if (rowAdded) bodyText += " ";
+        bodyText += " ";
         // The "earlier" part is whatever remains after removing the weekly part and the all-time
         // best from the total super skill.
         bodyText += STools.GetTextValue("Superskill Info_Earlier X.", Mathf.RoundToInt(gm.player.superSkill - gm.player.GetWeeklySuperSkill() - gm.AlltimeBestResult).ToString("+0;-0"));
-        rowAdded = true;
-
         explainText.text = bodyText;
         explainText.gameObject.SetActive(true);
 

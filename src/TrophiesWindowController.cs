@@ -87,12 +87,10 @@ public class TrophiesWindowController : WindowController {
 		yield return true;
 
 
-		float contentLength = infoText.renderer.bounds.extents.y*2;
-
 		infoText.text = STools.GetTextValue("Rankings_Rules", GetRankingTopUpdateHour()+":00");
 		yield return true;
 
-		contentLength = infoText.renderer.bounds.extents.y*2;
+		float contentLength = infoText.renderer.bounds.extents.y*2;
 
 		// The content length comes from the rendered height of the rules text plus a 0.5 margin.
 		// The scroll then resets to the top.
@@ -105,7 +103,7 @@ public class TrophiesWindowController : WindowController {
 	}
 
 	void ShowRules() {
-		GA.API.Design.NewEvent("League:ShowRules", (float)GameManager.Instance.GetPlayersRankingLeague());
+		GA.API.Design.NewEvent("League:ShowRules", GameManager.Instance.GetPlayersRankingLeague());
 		StartCoroutine(AnimatedShowRulesRoutine());
 	}
 
@@ -114,7 +112,7 @@ public class TrophiesWindowController : WindowController {
 	/// ShareCompleted restores the same objects.
 	/// </summary>
 	void Share() {
-		GA.API.Design.NewEvent("League:Share", (float)GameManager.Instance.GetPlayersRankingLeague());
+		GA.API.Design.NewEvent("League:Share", GameManager.Instance.GetPlayersRankingLeague());
 
 		if (GameManager.Instance.watermarkText != null) {
 			GameManager.Instance.watermarkText.SetActive(true);
@@ -139,8 +137,6 @@ public class TrophiesWindowController : WindowController {
 	}
 
 	void OnEnable() {
-		GameManager gameManager = GameManager.Instance;
-
 		// Each time the window opens, it starts on the final rankings view.
 		shownInfo = ShownInfoType.PlayersRankingTop;
 		UpdateWindow();
@@ -180,12 +176,12 @@ public class TrophiesWindowController : WindowController {
 					highScoreList.gameObject.SetActive(true);
 					highScoreList.SetEntries(gameManager.PlayersRankingTop, gameManager.PrevDayPlayersRankingTop);
 				} else {
-					Debug.LogError("ThrophiesWindowController::SetHighscoreList - showing players ranking league while players ranking top not fetched, this won't work!!!");
+					Debug.LogError("TrophiesWindowController::SetHighscoreList - showing players ranking league while players ranking top not fetched, this won't work!!!");
 				}
 	
 			}
 
-			GA.API.Design.NewEvent("League:ShowRankings", (float)GameManager.Instance.GetPlayersRankingLeague());
+			GA.API.Design.NewEvent("League:ShowRankings", GameManager.Instance.GetPlayersRankingLeague());
 
 
 		} else if (shownInfo == ShownInfoType.PlayersLeagueLiveTop) {
@@ -200,10 +196,10 @@ public class TrophiesWindowController : WindowController {
 				highScoreList.SetEntries(gameManager.PlayersLeagueLiveTop, null);
 				
 			} else {
-				Debug.LogError("ThrophiesWindowController::SetHighscoreList - showing players league live status while players ranking top not fetched, this won't work!!!");
+				Debug.LogError("TrophiesWindowController::SetHighscoreList - showing players league live status while players ranking top not fetched, this won't work!!!");
 			}
 
-			GA.API.Design.NewEvent("League:ShowLiveTop", (float)GameManager.Instance.GetPlayersRankingLeague());
+			GA.API.Design.NewEvent("League:ShowLiveTop", GameManager.Instance.GetPlayersRankingLeague());
 		} else {
 			Debug.LogError("TrophiesWindowController::SetHighscoreListNum - showing info type " + shownInfo + " not implemented");
 		}
